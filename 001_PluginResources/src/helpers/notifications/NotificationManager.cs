@@ -1,0 +1,45 @@
+using System;
+
+namespace PluginResources.helpers.notifications
+{
+    /// <summary>
+    /// Single process-wide source of user messages; listeners subscribe to the static event.
+    /// </summary>
+    public class NotificationManager
+    {
+        public static event EventHandler<NotificationEventArgs> OnNewNotification;
+
+        private static NotificationManager instance;
+
+        private NotificationManager() { }
+
+        public static NotificationManager Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new NotificationManager();
+                }
+                return instance;
+            }
+        }
+
+        public void ShowMessage(string message)
+        {
+            // Throws if nothing is subscribed, because the event is invoked without a null check.
+            OnNewNotification(this, new NotificationEventArgs(message));
+        }
+
+
+        public class NotificationEventArgs : EventArgs
+        {
+            public string Message { get; }
+
+            public NotificationEventArgs(string message)
+            {
+                Message = message;
+            }
+        }
+    }
+}
