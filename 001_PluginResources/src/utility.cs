@@ -22,7 +22,7 @@ namespace PluginResources {
 		};
 
 		#region Messagebox
-		public static void ShowError(string msg, string title, Exception ex = null) {
+		public static void ShowError(string msg, string title = "Error", Exception ex = null) {
 			var footer = "If this is unexpected, please contact alsaTor Support";
 			// Format slots are message, newline, footer, exception text, so the result is msg,
 			// blank-free line, exception message, blank line, footer. With no exception the second
@@ -40,7 +40,7 @@ namespace PluginResources {
             var settingsManager = new PluginResources.helpers.SettingsManager(GetPluginName(host));
             // The dialog only runs when the flag is unset, and its result is true only when the
             // box was ticked, which is what stores the opt-out.
-            if (!settingsManager.GetBoolValue(PluginResources.resources.Constants.SettingKeys.Ticket.IgnoreAngleClipWarning, defaultVal: false) &&
+            if (!settingsManager.GetBoolValue(PluginResources.resources.Constants.SettingKeys.Ticket.IgnoreAngleClipWarning, defaultValue: false) &&
                 views.CheckBoxDialog.LaunchCheckBoxDialog(
                     "Rotated clipping planes unsupported",
                     "The viewpoint may not be displayed correctly due to parent software not supporting angled clipping planes.",
@@ -132,7 +132,7 @@ namespace PluginResources {
 		/// These names key the per-plugin settings store, so renaming one loses that host's saved
 		/// settings.
 		/// </summary>
-		internal static string GetPluginName(RepoController.HostSoftware host) {
+		internal static string GetPluginName(HostSoftware host) {
 			switch (host) {
 				case HostSoftware.Revit:
 					return "RepoRevitPlugin";
@@ -142,6 +142,8 @@ namespace PluginResources {
 					return "RepoCivilPlugin";
 				case HostSoftware.Test:
 					return "RepoTestPlugin";
+				case HostSoftware.Navisworks:
+					return "RepoNavisworksPlugin";
 				default:
 					throw new Exception("Unknown host");
 			}
@@ -232,13 +234,13 @@ namespace PluginResources {
 		/// </summary>
 		public static double ToFoot(Units units, double value) {
 			switch (units) {
-				case Units.Metres:
+				case Units.METRE:
 					return MmToFoot(value * 1000);
-				case Units.Millimetres:
+				case Units.MILLIMETRE:
 					return MmToFoot(value);
-				case Units.Centimetres:
+				case Units.CENTIMETRE:
 					return MmToFoot(value * 10);
-				case Units.Decimetres:
+				case Units.DECIMETRE:
 					return MmToFoot(value * 100);
 				default:
 					return value;
@@ -251,13 +253,13 @@ namespace PluginResources {
 		/// </summary>
 		public static double FromFoot(Units units, double value) {
 			switch (units) {
-				case Units.Metres:
+				case Units.METRE:
 					return FootToMm(value) / 1000;
-				case Units.Millimetres:
+				case Units.MILLIMETRE:
 					return FootToMm(value);
-				case Units.Centimetres:
+				case Units.CENTIMETRE:
 					return FootToMm(value) / 10;
-				case Units.Decimetres:
+				case Units.DECIMETRE:
 					return FootToMm(value) / 100;
 				default:
 					return value;

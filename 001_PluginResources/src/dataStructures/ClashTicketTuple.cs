@@ -243,7 +243,7 @@ namespace PluginResources.dataStructures
 			Rule rule = null;
 			switch (itemIdType)
 			{
-				case resources.Constants.CustomTickets.ElementIdType.REVIT_ID:
+				case resources.Constants.CustomTickets.ElementIdType.Revit:
 					rule = new Rule()
 					{
 						name = $"Element ID is {(createNegativeRule ? "not " : "")}{itemId}",

@@ -13,7 +13,7 @@ namespace PluginResources.dataStructures
 			get
             {
                 // The placeholder text is shown only for URL resources.
-                if (ResourceType == ResourceType.URL)
+                if (ResourceType == ResourceType.Link)
                 {
 					return "https://platform.example/";
 				}

@@ -1,6 +1,7 @@
 using PluginResources.dataStructures;
 using PluginResources.helpers;
 using repoInterface;
+using repoInterface.RepoController;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

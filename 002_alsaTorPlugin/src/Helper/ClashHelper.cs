@@ -9,9 +9,10 @@ using _alsaTorPlugin.Utils;
 
 using PluginResources.dataStructures;
 using PluginResources.helpers;
-using PluginResources.resources.Constants.CustomTickets;
+using static PluginResources.resources.Constants.CustomTickets;
 
 using repoInterface;
+using Units = repoInterface.Units;
 
 namespace _alsaTorPlugin.Helper
 {
@@ -176,7 +177,7 @@ namespace _alsaTorPlugin.Helper
 
         /// <summary>
         /// Returns the first property found in the listed order. When the item is null or has none
-        /// of them, it returns "N/A" with NavisworksInternal.
+        /// of them, it returns "N/A" with Unknown.
         /// </summary>
         public static Tuple<string, ElementIdType> GetModelItemId(ModelItem modelItem)
         {
@@ -205,30 +206,30 @@ namespace _alsaTorPlugin.Helper
                 var revitId = GetParam("Element", "IfcGUID");
                 if (revitId != null)
                 {
-                    return new Tuple<string, ElementIdType>(revitId, ElementIdType.GUID);
+                    return new Tuple<string, ElementIdType>(revitId, ElementIdType.IFC);
                 }
 
                 revitId = GetParam("Entity Handle", "Value");
                 
                 if (revitId != null)
                 {
-                    return new Tuple<string, ElementIdType>(revitId, ElementIdType.IFCGUID);
+                    return new Tuple<string, ElementIdType>(revitId, ElementIdType.DWG);
                 }
 
                 revitId = GetParam("Element", "Id");
                 if (revitId != null)
                 {
-                    return new Tuple<string, ElementIdType>(revitId, ElementIdType.RevitId);
+                    return new Tuple<string, ElementIdType>(revitId, ElementIdType.Revit);
                 }
 
                 revitId = GetParam("Element ID", "Value");
                 if (revitId != null)
                 {
-                    return new Tuple<string, ElementIdType>(revitId, ElementIdType.NavisworksPath);
+                    return new Tuple<string, ElementIdType>(revitId, ElementIdType.DGN);
                 }
             }
 
-            return new Tuple<string, ElementIdType>("N/A", ElementIdType.NavisworksInternal);
+            return new Tuple<string, ElementIdType>("N/A", ElementIdType.Unknown);
         }
 
     }

@@ -16,21 +16,21 @@ namespace _alsaTorPlugin.Utils
 
             switch (current)
             {
-                case repoInterface.Units.m:
+                case repoInterface.Units.METRE:
                     sourceScaleFactor = Units.Meters;
                     break;
-                case repoInterface.Units.mm:
+                case repoInterface.Units.MILLIMETRE:
                     sourceScaleFactor = Units.Millimeters;
                     break;
-                case repoInterface.Units.cm:
+                case repoInterface.Units.CENTIMETRE:
                     sourceScaleFactor = Units.Centimeters;
                     break;
-                case repoInterface.Units.ft:
+                case repoInterface.Units.FEET:
                     sourceScaleFactor = Units.Feet;
                     break;
                 // Navisworks has no decimetre unit here, so decimetres are taken as centimetres
                 // times 10; e.g. to metres: 0.01 * 10 = 0.1.
-                case repoInterface.Units.dm:
+                case repoInterface.Units.DECIMETRE:
                     sourceScaleFactor = Units.Centimeters;
                     conversionFactor = 10;
                     break;

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows.Input;
 using PluginResources.helpers;
 using repoInterface;
+using repoInterface.RepoController;
 
 namespace PluginResources.viewModels.controlsViewModels
 {

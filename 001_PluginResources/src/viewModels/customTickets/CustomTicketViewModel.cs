@@ -8,7 +8,7 @@ namespace PluginResources.viewModels.customTickets
     /// Pairs a ticket with its template. The template must not be null, because the code and status
     /// rules are read from it.
     /// </summary>
-    public class CustomTicketViewModel : helpers.ViewModelBase, repoInterface.ITicketViewModel
+    public class CustomTicketViewModel : PluginResources.helpers.ViewModelBase, repoInterface.ITicketViewModel
     {
         internal CustomTicket ticket;
         internal CustomTicketTemplate template;

@@ -44,7 +44,7 @@ namespace PluginResources.viewModels.customTickets
             fullTicketList = new List<CustomTicketViewModel>();
             // When a filter changes, the displayed list and pins are rebuilt first, and the labels
             // are recounted from the full list afterwards.
-            FilterManager = new helpers.customTicketFilter.TicketFilterManagerViewModel(() =>
+            FilterManager = new PluginResources.helpers.customTicketFilter.TicketFilterManagerViewModel(() =>
             {
                 UpdateDisplayedTicketList();
                 UpdateFilterLabels();
@@ -74,7 +74,7 @@ namespace PluginResources.viewModels.customTickets
         public ObservableCollection<CustomTicketViewModel> DisplayedTicketList { get; }
         public IEnumerable<TemplateViewModel> Templates =>
             templateModels.Values.Select(t => new TemplateViewModel(t)).OrderBy(t => t.Name);
-        public helpers.customTicketFilter.TicketFilterManagerViewModel FilterManager { get; }
+        public PluginResources.helpers.customTicketFilter.TicketFilterManagerViewModel FilterManager { get; }
         public string Title => "Tickets";
         public bool DisplayBackButton => true;
         public bool CanLogOut => true;
@@ -110,7 +110,7 @@ namespace PluginResources.viewModels.customTickets
                         }
                         catch (RotatedClipException)
                         {
-                            stateManager.Host.TriggerRotatedClipBoxWarning();
+                            Utility.TriggerRotatedClipBoxWarning(stateManager.Host);
                         }
                         catch (Exception e)
                         {
@@ -316,7 +316,7 @@ namespace PluginResources.viewModels.customTickets
                 if (pin?.Count == 3)
                 {
                     var conditionalColor = ticket.template.GetDefaultPinColor(ticket.ticket);
-                    var color = conditionalColor != null ? conditionalColor.ToColor() :
+                    var color = conditionalColor != null ? Utility.ToColor(conditionalColor) :
                         Utility.GetResource<SolidColorBrush>("DefaultTicketPinColor").Color;
 
                     PluginResources.dataStructures.AddPinRequest pinRequest = new PluginResources.dataStructures.AddPinRequest

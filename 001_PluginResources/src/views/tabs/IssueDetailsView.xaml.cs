@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Xceed.Wpf.Toolkit;
 
 namespace PluginResources.views.tabs
 {

@@ -177,7 +177,7 @@ namespace PluginResources.viewModels.customTickets.properties
             List<int> rgb = templateProperty.DetermineColour(ticket);
             if (rgb != null)
             {
-                Color color = rgb.ToColor();
+                Color color = Utility.ToColor(rgb);
                 // Colours are compared by text, so an equal colour does not trigger a pin rebuild.
                 if(color.ToString() != IconColor?.Color.ToString()) { 
                     IconColor = new SolidColorBrush(color);

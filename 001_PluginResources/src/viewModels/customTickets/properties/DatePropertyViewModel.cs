@@ -57,7 +57,7 @@ namespace PluginResources.viewModels.customTickets.properties
         /// </summary>
         private void UpdateValue()
         {
-            long? epochDate = Value?.GetEpochFromDateTime();
+            long? epochDate = Value.HasValue ? DateTimeHelper.GetEpochFromDateTime(Value.Value) : null;
 
             if ((GetTicketValue() as long?) != epochDate)
             {
@@ -73,7 +73,7 @@ namespace PluginResources.viewModels.customTickets.properties
             // the picker.
             if (GetTicketValue() is long l && l != 0L)
             {
-                Value = l.GetDateTimeFromEpoch();
+                Value = DateTimeHelper.GetDateTimeFromEpoch(l);
             }
             OnPropertyChanged(nameof(HasValue));
         }
