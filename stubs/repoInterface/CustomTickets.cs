@@ -153,7 +153,7 @@ namespace repoInterface.dataTypes.customTickets
 
 		public bool IsValid() => camera?.position?.Count == 3 && camera.up?.Count == 3 && camera.forward?.Count == 3;
 
-		public bool AreClippingPlanesValid() => clippingPlanes == null || clippingPlanes.All(c => c?.normal?.Count == 3);
+		public bool AreClippingPlanesValid() => clippingPlanes != null && clippingPlanes.All(c => c?.normal?.Count == 3);
 	}
 
 	public class ViewState

@@ -26,7 +26,7 @@ namespace repoInterface
 		{
 			string path = Environment.GetEnvironmentVariable("REPOINTERFACE_STORE");
 			if (string.IsNullOrEmpty(path))
-				path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(Store).Assembly.Location), "server.json");
+				path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(new Uri(typeof(Store).Assembly.CodeBase).LocalPath), "server.json"); // CodeBase: the dll's own folder, also when shadow-copied
 			path = System.IO.Path.GetFullPath(path);
 			if (current?.Path != path)
 			{

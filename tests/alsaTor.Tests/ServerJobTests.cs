@@ -17,6 +17,7 @@ namespace alsaTor.Tests
     /// Ticket edits as the pages send them (TicketExtensions builds the JSON and waits for the
     /// server's reply), against a copy of the seed store logged in as the README's user.
     /// </summary>
+    [Collection("repoInterface store")]
     public class ServerJobTests
     {
         private readonly RepoController controller = new RepoController();
@@ -25,7 +26,7 @@ namespace alsaTor.Tests
 
         public ServerJobTests()
         {
-            string seed = Path.GetDirectoryName(typeof(RepoController).Assembly.Location);
+            string seed = Path.GetDirectoryName(new Uri(typeof(RepoController).Assembly.CodeBase).LocalPath);
             string dir = Path.Combine(Path.GetTempPath(), "alsaTor-store-" + Guid.NewGuid());
             foreach (string file in Directory.GetFiles(seed, "*", SearchOption.AllDirectories).Where(f => f.Contains("server.")))
             {
@@ -40,6 +41,9 @@ namespace alsaTor.Tests
                 controller.GetContainerList("acme_construction", projects[0]._id, (models, ex2) => model = models.First(m => m.name == "Architecture")));
 
             // StateManager's constructor reads the plug-in name through Utility, which needs WPF.
+            // Mono fails to load Utility once; after that it compiles the callbacks that name it
+            // only on their error path.
+            try { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(PluginResources.Utility).TypeHandle); } catch (TypeLoadException) { }
             stateManager = (StateManager)FormatterServices.GetUninitializedObject(typeof(StateManager));
             Set("Controller", controller);
             Set("PluginType", PluginType.ISSUES);

@@ -129,7 +129,7 @@ namespace _alsaTorPlugin.Helper
                             tests.TestsEditResultApprovedBy(originalRes, updatedRes.ApprovedBy);
                         }
 
-                        if (updatedRes.Group != originalRes.Parent.DisplayName)
+                        if (updatedRes.Group != (originalRes.Parent as ClashResultGroup)?.DisplayName)
                         {
                             var newParent = report as GroupItem;
                             // A null group leaves the target as the test itself, which moves the

@@ -131,7 +131,7 @@ namespace _alsaTorPlugin.Helper
                 foreach (var property in category.Properties)
                 {
                     writer.WritePropertyName(property.DisplayName);
-                    writer.Write(property.Value.ToDisplayString());
+                    writer.Write(property.Value.IsDisplayString ? property.Value.ToDisplayString() : property.Value.ToString());
                 }
                 writer.WriteObjectEnd();
             }

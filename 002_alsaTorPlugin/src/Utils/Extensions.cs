@@ -152,7 +152,7 @@ namespace _alsaTorPlugin.Utils
                 AssignedTo = string.IsNullOrWhiteSpace(clashResult.AssignedTo) ? null : clashResult.AssignedTo,
                 Group = groupName,
                 ClashPoint = clashResult.Center.Multiply(scaleFactor).ToOpenGLCoords().To3DRepoPoint(),
-                Distance = clashResult.Distance,
+                Distance = clashResult.Distance * UnitConversion.ScaleFactor(navisUnits, Units.Meters),
                 Item1Id = item1Id.Item1,
                 Item1IdType = item1Id.Item2,
                 Item2Id = item2Id.Item1,
