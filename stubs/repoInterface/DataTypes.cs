@@ -225,7 +225,6 @@ namespace repoInterface
 	public class TeamspaceUser
 	{
 		public string user { get; set; }
-		public string job { get; set; }
 	}
 
 	public class TeamspaceSettings

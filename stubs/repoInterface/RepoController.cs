@@ -28,23 +28,25 @@ namespace repoInterface.RepoController
 		static string NewId() => Guid.NewGuid().ToString();
 		static RepoWebClientException Error(string message) => new RepoWebClientException(message);
 
-		/// <summary>Runs work under the store lock (saving the store after it when asked), then the callback once with its result or its error.</summary>
+		/// <summary>Runs work under the store lock (saving the store after it when asked, dropping it when the work fails), then the callback once with its result or its error.</summary>
 		void Run<T>(Action<T, RepoWebClientException> cb, Func<Store, T> work, bool save = false, bool login = true)
 		{
 			T result = default(T);
 			RepoWebClientException error = null;
-			try
+			lock (gate)
 			{
-				lock (gate)
+				try
 				{
 					if (login && username == null) throw Error("You are not logged in");
 					Store store = Store.Get();
 					result = work(store);
 					if (save) store.Save();
 				}
+				catch (RepoWebClientException e) { error = e; }
+				catch (Exception e) { error = Error(e.Message); }
+				// A change that failed half-way is dropped: the store is read again from its file.
+				if (error != null && save) Store.Forget();
 			}
-			catch (RepoWebClientException e) { error = e; }
-			catch (Exception e) { error = Error(e.Message); }
 			cb(error == null ? result : default(T), error);
 		}
 
@@ -179,7 +181,7 @@ namespace repoInterface.RepoController
 		public void GetUserJob(string teamspace, Action<string, RepoWebClientException> cb) => Run(cb, s => Me(Teamspace(s, teamspace)).job);
 
 		public void GetTeamspaceUsers(string teamspace, Action<IEnumerable<TeamspaceUser>, RepoWebClientException> cb) => Run(cb, s =>
-			Teamspace(s, teamspace).members.Select(m => new TeamspaceUser { user = m.user, job = m.job }).ToList().AsEnumerable());
+			Teamspace(s, teamspace).members.Select(m => new TeamspaceUser { user = m.user }).ToList().AsEnumerable());
 
 		public void GetRiskCategories(string teamspace, Action<IEnumerable<string>, RepoWebClientException> cb) => Run(cb, s => Teamspace(s, teamspace).riskCategories.ToList().AsEnumerable());
 

@@ -38,6 +38,8 @@ namespace repoInterface
 			return current;
 		}
 
+		internal static void Forget() => current = null;
+
 		internal void Save() => File.WriteAllText(Path, JsonConvert.SerializeObject(this, Formatting.Indented));
 
 		internal static string Hash(string password) =>
