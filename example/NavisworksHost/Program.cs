@@ -49,6 +49,12 @@ static class Program
                 try { handler.ExecuteCommand(command.Id); }
                 catch (Exception ex) { status.Text = $"{command.Id}: {(ex.InnerException ?? ex).GetType().Name}: {(ex.InnerException ?? ex).Message}"; }
             };
+            // F1 on a focused button asks the command handler for its help, as Navisworks does.
+            button.HelpRequested += (s, e) =>
+            {
+                try { handler.TryShowCommandHelp(command.Id); }
+                catch (Exception ex) { status.Text = $"{command.Id} help: {ex.GetType().Name}: {ex.Message}"; }
+            };
             ribbon.Controls.Add(button);
         }
         var close = new Button { Text = "Close pane", Size = new Size(90, 70) };

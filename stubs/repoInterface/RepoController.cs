@@ -110,7 +110,8 @@ namespace repoInterface.RepoController
 			CheckUrl(serverUrl);
 			CheckUrl(redirectUri);
 			ssoCookie = "connect.sid=" + NewId();
-			return new SsoAuthData { link = serverUrl.TrimEnd('/') + "/api/v5/sso/aad/authenticate?redirectUri=" + Uri.EscapeDataString(redirectUri), sessionCookie = ssoCookie };
+			// No network: the sign-in service signs in at once and sends the browser straight back to the redirect URI.
+			return new SsoAuthData { link = redirectUri, sessionCookie = ssoCookie };
 		}, login: false);
 
 		/// <summary>After the SSO sign-in: the session's user is the store's SSO user.</summary>

@@ -32,7 +32,7 @@ namespace alsaTor.Tests
             manager = new NavisInteractionManager(document);
         }
 
-        private Tuple<ExportResults, Exception> Export(Units units, Action<float> progress)
+        private Tuple<ExportResults, Exception> Export(Units units, Action<float> progress, NavisInteractionManager exporter = null)
         {
             ExportResults results = null;
             Exception error = null;
@@ -42,7 +42,7 @@ namespace alsaTor.Tests
             options.Units = units;
             using (var finished = new ManualResetEventSlim())
             {
-                manager.ExportToFile(options, progress, message => { }, (r, ex) =>
+                (exporter ?? manager).ExportToFile(options, progress, message => { }, (r, ex) =>
                 {
                     results = r;
                     error = ex;
@@ -107,6 +107,60 @@ namespace alsaTor.Tests
             Assert.Equal("Failed: Exporting was cancelled by the user", "Failed: " + outcome.Item2.Message);
             Assert.Equal(new[] { 0.5f }, progress);
             Assert.False(File.Exists(file));
+        }
+
+        /// <summary>
+        /// Each dock pane builds its own manager; the Export and Publish pages hide their buttons
+        /// while another pane's export runs.
+        /// </summary>
+        [Fact]
+        public void AnExportRunningInOnePaneIsSeenByTheOtherPanes()
+        {
+            var otherPane = new NavisInteractionManager(new Document());
+            var seen = new List<bool>();
+
+            Assert.Null(Export(Units.METRE, p => seen.Add(otherPane.IsExporting)).Item2);
+            manager.IsExporting = false;
+
+            Assert.Equal(new[] { true, true }, seen);
+            Assert.False(otherPane.IsExporting);
+            File.Delete(file);
+        }
+
+        /// <summary>
+        /// A file is opened into the same Document, which then raises FileNameChanged, and that
+        /// runs SetCurrentDoc; the Export page follows the new project units.
+        /// </summary>
+        [Fact]
+        public void OpeningAFileInOtherUnitsAnnouncesTheNewProjectUnits()
+        {
+            var document = new Document();
+            document.LoadJson("{\"units\":\"mm\"}");
+            var paneManager = new NavisInteractionManager(document);
+            var announced = new List<Units>();
+            paneManager.ProjectUnitsChanged += (sender, args) => announced.Add(args.ProjectUnits);
+
+            document.LoadJson("{\"units\":\"ft\"}");
+            paneManager.SetCurrentDoc(document);
+
+            Assert.Equal(Units.FEET, Assert.Single(announced));
+        }
+
+        /// <summary>
+        /// Two faces sharing an edge, facing -z and -y: a shared spot with another normal is another vertex.
+        /// </summary>
+        [Fact]
+        public void FacesMeetingAtAnEdgeKeepTheirOwnNormals()
+        {
+            var document = new Document();
+            document.LoadJson("{\"units\":\"m\",\"items\":[{\"name\":\"Corner\",\"triangles\":[[0,0,0, 0,1,0, 1,0,0], [0,0,0, 1,0,0, 0,0,1]]}]}");
+
+            Assert.Null(Export(Units.METRE, p => { }, new NavisInteractionManager(document)).Item2);
+
+            var mesh = JObject.Parse(File.ReadAllText(file))["items"][0]["meshes"].Single();
+            AssertClose(new double[] { 0, 0, -1, 0, 0, -1, 0, 0, -1, 0, -1, 0, 0, -1, 0, 0, -1, 0 }, mesh["normals"]);
+            Assert.Equal(new double[] { 0, 1, 2, 3, 4, 5 }, Numbers(mesh["indices"]));
+            File.Delete(file);
         }
 
         /// <summary>

@@ -193,12 +193,14 @@ namespace _alsaTorPlugin.Helper
             {
                 var vertHash = GetHashCode(point);
 
-                var nx = (ulong)(normal[0] * (quantSize - 1));
+                // Through long: a negative double cast straight to ulong is unspecified (0 under
+                // Mono), which made normals differing only in negative components share a key.
+                var nx = (ulong)(long)(normal[0] * (quantSize - 1));
 
-                var ny = (ulong)(normal[1] * (quantSize - 1)) * (ulong)(quantSize);
+                var ny = (ulong)(long)(normal[1] * (quantSize - 1)) * (ulong)(quantSize);
 
 
-                var nz = (ulong)(normal[2] * (quantSize - 1)) * (ulong)(quantSize) * (ulong)(quantSize);
+                var nz = (ulong)(long)(normal[2] * (quantSize - 1)) * (ulong)(quantSize) * (ulong)(quantSize);
 
                 var hashNormal = nx + ny + nz;
 

@@ -27,8 +27,10 @@ namespace _alsaTorPlugin.Helper
 
         /// <summary>
         /// The pages clear it themselves when they are done (Publish only after its upload).
+        /// Static: every pane has its own manager, and one export blocks them all.
         /// </summary>
-        public bool IsExporting { get; set; }
+        public bool IsExporting { get { return exporting; } set { exporting = value; } }
+        private static volatile bool exporting;
 
         public void CancelExport()
         {

@@ -23,10 +23,13 @@ namespace _alsaTorPlugin.Helper
     public partial class NavisInteractionManager : IProgramInteractionManager
     {
         private Document document;
+        // A file opened into the same Document has changed its units before FileNameChanged.
+        private Units projectUnits;
 
         public NavisInteractionManager(Document document)
         {
             this.document = document;
+            projectUnits = GetProjectUnits();
         }
 
         public string HostName => "Navisworks";
@@ -48,10 +51,10 @@ namespace _alsaTorPlugin.Helper
 
         public void SetCurrentDoc(Document document)
         {
-            var oldUnits = GetProjectUnits();
+            var oldUnits = projectUnits;
             this.document = document;
             ActiveDocumentChanged?.Invoke(this, EventArgs.Empty);
-            var newUnits = GetProjectUnits();
+            var newUnits = projectUnits = GetProjectUnits();
             if (newUnits != oldUnits)
             {
                 ProjectUnitsChanged?.Invoke(this, new ProjectUnitsChangedEventArgs(newUnits));

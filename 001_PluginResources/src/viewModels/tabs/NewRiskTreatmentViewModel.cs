@@ -189,6 +189,8 @@ namespace PluginResources.viewModels.tabs
                                     Type = suggestedTreatmentsControlVm.SelectedSuggestedMitigation.mitigation_type;
                                     Treatment = suggestedTreatmentsControlVm.SelectedSuggestedMitigation.mitigation_desc;
                                     TreatmentDetails = suggestedTreatmentsControlVm.SelectedSuggestedMitigation.mitigation_detail;
+                                    OnPropertyChanged("Treatment");
+                                    OnPropertyChanged("TreatmentDetails");
                                 }
                             }));
             }

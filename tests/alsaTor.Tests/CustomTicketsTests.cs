@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using _alsaTorPlugin.Helper;
+using Autodesk.Navisworks.Api;
+using Autodesk.Navisworks.Api.Clash;
+using PluginResources.dataStructures;
+using repoInterface;
+using repoInterface.RepoController;
+using repoInterface.dataTypes.customTickets;
+using Xunit;
+using Model = repoInterface.Model;
+using Units = repoInterface.Units;
+
+namespace alsaTor.Tests
+{
+    /// <summary>
+    /// Clash sync as the clash window runs it: the stand-in document's clash test (data/clash-model.json)
+    /// against the seed store's "Clash" template, paired by the clash GUID through ClashTicketTuple.
+    /// </summary>
+    [Collection("repoInterface store")]
+    public class CustomTicketsTests
+    {
+        private const string Report = "Walls vs Services";
+        private readonly RepoController controller = new RepoController();
+        private readonly NavisInteractionManager manager;
+        private readonly Document document = new Document();
+        private readonly CustomTicketTemplate template;
+        private Model model;
+
+        public CustomTicketsTests()
+        {
+            string seed = Path.GetDirectoryName(new Uri(typeof(RepoController).Assembly.CodeBase).LocalPath);
+            string dir = Path.Combine(Path.GetTempPath(), "alsaTor-store-" + Guid.NewGuid());
+            foreach (string file in Directory.GetFiles(seed, "*", SearchOption.AllDirectories).Where(f => f.Contains("server.")))
+            {
+                string copy = Path.Combine(dir, file.Substring(seed.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            Environment.SetEnvironmentVariable("REPOINTERFACE_STORE", Path.Combine(dir, "server.json"));
+
+            controller.Connect("https://www.alsator.io", "demo", "demo1234", ex => Assert.Null(ex));
+            controller.GetProjectList("acme_construction", (projects, ex) =>
+                controller.GetContainerList("acme_construction", projects[0]._id, (models, ex2) => model = models.First(m => m.name == "Architecture")));
+            template = Fetch<List<CustomTicketTemplate>>(cb => controller.GetCustomTicketTemplatesInModel(model, cb)).Single(t => t.modules.Any(m => m.type == "clash"));
+
+            document.LoadJson(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "clash-model.json")));
+            manager = new NavisInteractionManager(document);
+
+            // ClashTicketTuple names Utility (WPF) on the approval-date path, which these clashes
+            // never take; Mono compiles it once Utility has failed to load (in a lambda, as a method
+            // naming Utility fails to compile when an earlier test has already failed to load it).
+            try { new Action(() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(PluginResources.Utility).TypeHandle))(); } catch (TypeLoadException) { }
+        }
+
+        private T Fetch<T>(Action<Action<T, RepoWebClientException>> call)
+        {
+            T result = default(T);
+            call((r, ex) => { Assert.Null(ex); result = r; });
+            return result;
+        }
+
+        /// <summary>
+        /// Pairs the report's clashes with the template's tickets by "clash.GUID", as the clash
+        /// window does.
+        /// </summary>
+        private List<ClashTicketTuple> Pairs()
+        {
+            var tickets = Fetch<IEnumerable<CustomTicket>>(cb => controller.GetCustomTicketsInModel(model, new[] { "clash.GUID" }, "Created at", true, cb))
+                .Where(t => t.type == template._id).ToDictionary(t => t.GetPropertyValue<string>("GUID", "clash"));
+            return manager.GetClashesFromReport(Report, model.Units)
+                .Select(c => new ClashTicketTuple(tickets.TryGetValue(c.Guid.ToString(), out var t) ? t : null, c)).ToList();
+        }
+
+        private void Import()
+        {
+            // A manager on an empty document has no clash view to add (the real one needs a screen).
+            var noViews = new NavisInteractionManager(new Document());
+            var toImport = Pairs().Where(p => p.IsImportTo3DRepo).Select(p => p.GetTicketObjToImport(template, noViews, model.Units)).ToList();
+            Assert.Equal(3, toImport.Count);
+            controller.ImportCustomTickets(model, toImport, template._id, (ids, ex) => Assert.Null(ex));
+        }
+
+        [Fact]
+        public void ImportedClashesPairWithTheirTicketsUnchangedAndAHostChangeUpdatesTheTicket()
+        {
+            Import();
+            Assert.All(Pairs(), p => Assert.False(p.IsImportTo3DRepo || p.IsUpdate));
+
+            var tests = document.GetClash().TestsData;
+            var clash3 = (ClashResult)((ClashTest)tests.Tests[0]).Children[2];
+            tests.TestsEditResultStatus(clash3, ClashResultStatus.Approved);
+            tests.TestsEditResultAssignedTo(clash3, "jsmith");
+
+            var updates = Pairs().Where(p => p.IsUpdate).Select(p => p.GetChangesToTicket(template)).ToList();
+            controller.UpdateManyCustomTickets(model, updates, template._id, ex => Assert.Null(ex));
+
+            Assert.All(Pairs(), p => Assert.False(p.IsUpdate));
+            var ticket = Pairs()[2].Ticket;
+            Assert.Equal(new[] { "Approved", "Approved", "jsmith" },
+                new[] { (string)ticket.properties["Status"], ticket.GetPropertyValue<string>("Status", "clash"), ticket.GetPropertyValue<string>("Assigned to", "clash") });
+        }
+
+        [Fact]
+        public void TicketValuesChangedOnTheServerAreWrittenBackIntoTheClashTest()
+        {
+            Import();
+            var ticket = Pairs()[0].Ticket;
+            controller.UpdateCustomTicket(model, ticket._id,
+                "{\"title\":\"Wall/Duct\",\"modules\":{\"clash\":{\"Status\":\"Resolved\",\"Group\":\"Level 1\"}}}", (t, ex) => Assert.Null(ex));
+
+            manager.UpdateClashes(Report, Pairs().Where(p => p.IsUpdate).Select(p => p.GetClashObjToUpdate()).ToList());
+
+            Assert.All(Pairs(), p => Assert.False(p.IsUpdate));
+            var group = (ClashResultGroup)((ClashTest)document.GetClash().TestsData.Tests[0]).Children[0];
+            var clash = (ClashResult)group.Children.Single();
+            Assert.Equal(new[] { "Level 1", "Wall/Duct", "Resolved" }, new[] { group.DisplayName, clash.DisplayName, clash.Status.ToString() });
+        }
+    }
+}
