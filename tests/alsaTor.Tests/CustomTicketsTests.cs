@@ -23,43 +23,22 @@ namespace alsaTor.Tests
     public class CustomTicketsTests
     {
         private const string Report = "Walls vs Services";
-        private readonly RepoController controller = new RepoController();
+        private readonly RepoController controller;
         private readonly NavisInteractionManager manager;
         private readonly Document document = new Document();
         private readonly CustomTicketTemplate template;
-        private Model model;
+        private readonly Model model;
 
         public CustomTicketsTests()
         {
-            string seed = Path.GetDirectoryName(new Uri(typeof(RepoController).Assembly.CodeBase).LocalPath);
-            string dir = Path.Combine(Path.GetTempPath(), "alsaTor-store-" + Guid.NewGuid());
-            foreach (string file in Directory.GetFiles(seed, "*", SearchOption.AllDirectories).Where(f => f.Contains("server.")))
-            {
-                string copy = Path.Combine(dir, file.Substring(seed.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            Environment.SetEnvironmentVariable("REPOINTERFACE_STORE", Path.Combine(dir, "server.json"));
-
-            controller.Connect("https://www.alsator.io", "demo", "demo1234", ex => Assert.Null(ex));
-            controller.GetProjectList("acme_construction", (projects, ex) =>
-                controller.GetContainerList("acme_construction", projects[0]._id, (models, ex2) => model = models.First(m => m.name == "Architecture")));
-            template = Fetch<List<CustomTicketTemplate>>(cb => controller.GetCustomTicketTemplatesInModel(model, cb)).Single(t => t.modules.Any(m => m.type == "clash"));
+            controller = SeedServer.Connect(out model);
+            template = SeedServer.Fetch<List<CustomTicketTemplate>>(cb => controller.GetCustomTicketTemplatesInModel(model, cb)).Single(t => t.modules.Any(m => m.type == "clash"));
 
             document.LoadJson(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "clash-model.json")));
             manager = new NavisInteractionManager(document);
 
-            // ClashTicketTuple names Utility (WPF) on the approval-date path, which these clashes
-            // never take; Mono compiles it once Utility has failed to load (in a lambda, as a method
-            // naming Utility fails to compile when an earlier test has already failed to load it).
-            try { new Action(() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(PluginResources.Utility).TypeHandle))(); } catch (TypeLoadException) { }
-        }
-
-        private T Fetch<T>(Action<Action<T, RepoWebClientException>> call)
-        {
-            T result = default(T);
-            call((r, ex) => { Assert.Null(ex); result = r; });
-            return result;
+            // ClashTicketTuple names Utility (WPF) on the approval-date path, which these clashes never take.
+            SeedServer.FailUtilityLoadOnce();
         }
 
         /// <summary>
@@ -68,7 +47,7 @@ namespace alsaTor.Tests
         /// </summary>
         private List<ClashTicketTuple> Pairs()
         {
-            var tickets = Fetch<IEnumerable<CustomTicket>>(cb => controller.GetCustomTicketsInModel(model, new[] { "clash.GUID" }, "Created at", true, cb))
+            var tickets = SeedServer.Fetch<IEnumerable<CustomTicket>>(cb => controller.GetCustomTicketsInModel(model, new[] { "clash.GUID" }, "Created at", true, cb))
                 .Where(t => t.type == template._id).ToDictionary(t => t.GetPropertyValue<string>("GUID", "clash"));
             return manager.GetClashesFromReport(Report, model.Units)
                 .Select(c => new ClashTicketTuple(tickets.TryGetValue(c.Guid.ToString(), out var t) ? t : null, c)).ToList();

@@ -170,21 +170,7 @@ namespace alsaTor.Tests
         [Fact]
         public void PublishStoresTheExportedFileAsTheNewRevision()
         {
-            // A copy of the seed store, as ServerJobTests uses.
-            string seed = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
-            string dir = Path.Combine(Path.GetTempPath(), "alsaTor-store-" + Guid.NewGuid());
-            foreach (string seedFile in Directory.GetFiles(seed, "*", SearchOption.AllDirectories).Where(f => f.Contains("server.")))
-            {
-                string copy = Path.Combine(dir, seedFile.Substring(seed.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(seedFile, copy);
-            }
-            Environment.SetEnvironmentVariable("REPOINTERFACE_STORE", Path.Combine(dir, "server.json"));
-            var controller = new RepoController();
-            Model model = null;
-            controller.Connect("https://www.alsator.io", "demo", "demo1234", ex => Assert.Null(ex));
-            controller.GetProjectList("acme_construction", (projects, ex) =>
-                controller.GetContainerList("acme_construction", projects[0]._id, (models, ex2) => model = models.First(m => m.name == "Architecture")));
+            var controller = SeedServer.Connect(out Model model);
             controller.GetModelStat(model, (stat, ex) => model.units = stat.unit);
             object revisionId = null;
 

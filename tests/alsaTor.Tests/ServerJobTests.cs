@@ -20,30 +20,16 @@ namespace alsaTor.Tests
     [Collection("repoInterface store")]
     public class ServerJobTests
     {
-        private readonly RepoController controller = new RepoController();
+        private readonly RepoController controller;
         private readonly StateManager stateManager;
-        private Model model;
+        private readonly Model model;
 
         public ServerJobTests()
         {
-            string seed = Path.GetDirectoryName(new Uri(typeof(RepoController).Assembly.CodeBase).LocalPath);
-            string dir = Path.Combine(Path.GetTempPath(), "alsaTor-store-" + Guid.NewGuid());
-            foreach (string file in Directory.GetFiles(seed, "*", SearchOption.AllDirectories).Where(f => f.Contains("server.")))
-            {
-                string copy = Path.Combine(dir, file.Substring(seed.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            Environment.SetEnvironmentVariable("REPOINTERFACE_STORE", Path.Combine(dir, "server.json"));
-
-            controller.Connect("https://www.alsator.io", "demo", "demo1234", ex => Assert.Null(ex));
-            controller.GetProjectList("acme_construction", (projects, ex) =>
-                controller.GetContainerList("acme_construction", projects[0]._id, (models, ex2) => model = models.First(m => m.name == "Architecture")));
+            controller = SeedServer.Connect(out model);
 
             // StateManager's constructor reads the plug-in name through Utility, which needs WPF.
-            // Mono fails to load Utility once; after that it compiles the callbacks that name it
-            // only on their error path.
-            try { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(PluginResources.Utility).TypeHandle); } catch (TypeLoadException) { }
+            SeedServer.FailUtilityLoadOnce();
             stateManager = (StateManager)FormatterServices.GetUninitializedObject(typeof(StateManager));
             Set("Controller", controller);
             Set("PluginType", PluginType.ISSUES);
@@ -52,15 +38,8 @@ namespace alsaTor.Tests
         private void Set(string property, object value) =>
             typeof(StateManager).GetField($"<{property}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stateManager, value);
 
-        private T Fetch<T>(Action<Action<T, RepoWebClientException>> call)
-        {
-            T result = default(T);
-            call((r, ex) => { Assert.Null(ex); result = r; });
-            return result;
-        }
-
         private IssueDetails Issue(string name) =>
-            Fetch<List<IssueDetails>>(cb => controller.GetIssuesList(model, cb)).First(i => i.name == name);
+            SeedServer.Fetch<List<IssueDetails>>(cb => controller.GetIssuesList(model, cb)).First(i => i.name == name);
 
         [Fact]
         public void IssueFieldEditGetsTheServersChangeCommentAndKeepsIt()
@@ -92,14 +71,14 @@ namespace alsaTor.Tests
             Assert.Equal("viewpoint", comment.action.property);
             string thumbnail = Issue("Stair headroom too low").thumbnail;
             Assert.NotEqual(oldThumbnail, thumbnail);
-            Stream stream = Fetch<Stream>(cb => controller.GetBinaryStream(thumbnail, cb));
+            Stream stream = SeedServer.Fetch<Stream>(cb => controller.GetBinaryStream(thumbnail, cb));
             Assert.Equal(png, new BinaryReader(stream).ReadBytes(16));
         }
 
         [Fact]
         public void CustomTicketValuesReachTheirSectionInTheTemplatesTypes()
         {
-            CustomTicket ticket = Fetch<IEnumerable<CustomTicket>>(cb => controller.GetCustomTicketsInModel(model, new string[0], "Created at", true, cb))
+            CustomTicket ticket = SeedServer.Fetch<IEnumerable<CustomTicket>>(cb => controller.GetCustomTicketsInModel(model, new string[0], "Created at", true, cb))
                 .First(t => t.title == "Cracked slab edge");
 
             // As the boolean and coords property pages send them: bool.ToString() and JSON text.
@@ -108,7 +87,7 @@ namespace alsaTor.Tests
             ticket.UpdateTicketProperty("Location", JSONHelper.SerializeJson(new List<double> { 1, 2.5, 3 }), "Inspection", stateManager, model);
             ticket.UpdateTicketProperty("title", "Cracked slab edge, level 2", null, stateManager, model);
 
-            CustomTicket stored = Fetch<CustomTicket>(cb => controller.GetCustomTicket(model, ticket._id, cb));
+            CustomTicket stored = SeedServer.Fetch<CustomTicket>(cb => controller.GetCustomTicket(model, ticket._id, cb));
             Assert.Equal("Cracked slab edge, level 2", stored.title);
             Assert.Equal(false, stored.properties["Safety critical"]);
             Assert.Equal(true, stored.modules["Inspection"]["Checked"]);
