@@ -72,6 +72,9 @@ namespace alsaTor.Tests
             var clash3 = (ClashResult)((ClashTest)tests.Tests[0]).Children[2];
             tests.TestsEditResultStatus(clash3, ClashResultStatus.Approved);
             tests.TestsEditResultAssignedTo(clash3, "jsmith");
+            // A re-run moved the first clash: its ticket still holds the old point and distance.
+            controller.UpdateCustomTicket(model, Pairs()[0].Ticket._id,
+                "{\"modules\":{\"clash\":{\"Clash Point\":[0,0,0],\"Distance (m)\":9.5}}}", (t, ex) => Assert.Null(ex));
 
             var updates = Pairs().Where(p => p.IsUpdate).Select(p => p.GetChangesToTicket(template)).ToList();
             controller.UpdateManyCustomTickets(model, updates, template._id, ex => Assert.Null(ex));

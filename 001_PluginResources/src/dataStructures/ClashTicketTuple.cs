@@ -417,6 +417,12 @@ namespace PluginResources.dataStructures
 			Tuple<string, string> group = GetGroup();
 			if (group.Item1 != group.Item2) changes.Add("Group", group.Item1);
 
+			Tuple<string, string> clashPoint = GetClashPoint();
+			if (clashPoint.Item1 != clashPoint.Item2) changes.Add("Clash Point", Clash.ClashPoint);
+
+			Tuple<string, string> distance = GetDistance();
+			if (distance.Item1 != distance.Item2) changes.Add("Distance (m)", Clash.Distance);
+
 			if (changes.Any())
             {
 				ticketToUpload.Add("modules", new Dictionary<string, object> { { "clash", changes } });
