@@ -300,7 +300,7 @@ namespace repoInterface
 		public static string CreatePropertyJSON(string name, List<string> value) => One(name, value);
 		public static string CreatePropertyJSON(string name, object value) => One(name, value);
 
-		/// <summary>{"name": value}; a string holding a JSON object or array is embedded as it is.</summary>
+		/// <summary>{"name": value}; a string holding a JSON object, array or null is embedded as it is.</summary>
 		static string One(string name, object value) => new JObject { [name] = ToToken(value) }.ToString(Formatting.None);
 
 		internal static JToken ToToken(object value)
@@ -308,6 +308,7 @@ namespace repoInterface
 			if (value is string s)
 			{
 				string t = s.Trim();
+				if (t == "null") return JValue.CreateNull();
 				if (t.StartsWith("{") || t.StartsWith("["))
 				{
 					try { return JToken.Parse(t); } catch (JsonException) { }

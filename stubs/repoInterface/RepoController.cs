@@ -91,8 +91,7 @@ namespace repoInterface.RepoController
 			CheckUrl(serverUrl);
 			if (!s.plugins.TryGetValue(host.ToString(), out PluginVersions v)) return VersionCheckResult.Unsupported;
 			Version.TryParse(pluginVersion?.Split('-')[0], out Version mine);
-			if (mine == null || mine < Version.Parse(v.minimum))
-				throw Error($"Plugin version {pluginVersion} is no longer supported: {v.minimum} or newer is required");
+			if (mine == null || mine < Version.Parse(v.minimum)) return VersionCheckResult.Unsupported;
 			return mine < Version.Parse(v.latest) ? VersionCheckResult.OutOfDate : VersionCheckResult.Supported;
 		}, login: false);
 
