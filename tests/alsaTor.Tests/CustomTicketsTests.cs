@@ -6,6 +6,7 @@ using _alsaTorPlugin.Helper;
 using Autodesk.Navisworks.Api;
 using Autodesk.Navisworks.Api.Clash;
 using PluginResources.dataStructures;
+using PluginResources.viewModels.customTickets.clashDetection;
 using repoInterface;
 using repoInterface.RepoController;
 using repoInterface.dataTypes.customTickets;
@@ -99,6 +100,27 @@ namespace alsaTor.Tests
             var group = (ClashResultGroup)((ClashTest)document.GetClash().TestsData.Tests[0]).Children[0];
             var clash = (ClashResult)group.Children.Single();
             Assert.Equal(new[] { "Level 1", "Wall/Duct", "Resolved" }, new[] { group.DisplayName, clash.DisplayName, clash.Status.ToString() });
+        }
+
+        /// <summary>
+        /// The clash window itself: a Clash ticket made with New has no clash GUID and pairs with
+        /// nothing, and Refresh with the same report kept pairs the host's changed clash again.
+        /// </summary>
+        [Fact]
+        public void TheClashWindowSkipsATicketWithoutAGuidAndPairsAgainOnRefresh()
+        {
+            Import();
+            var tickets = SeedServer.Fetch<IEnumerable<CustomTicket>>(cb => controller.GetCustomTicketsInModel(model, new[] { "clash.GUID" }, "Created at", true, cb)).ToList();
+            tickets.Add(new CustomTicket { _id = "made-with-new", type = template._id, title = "Made with New" });
+            var window = new ClashDetectionWindowViewModel(model, SeedServer.StateManager(controller, manager), new List<CustomTicketTemplate> { template }, tickets, then => then());
+            window.ChangeSyncModeCommand.Execute(SyncMode.SyncTo3dRepo);
+            Assert.Equal(new[] { 0, 0 }, new[] { window.NewItems.ItemsCount, window.UpdateItems.ItemsCount });
+
+            var tests = document.GetClash().TestsData;
+            tests.TestsEditResultStatus((ClashResult)((ClashTest)tests.Tests[0]).Children[2], ClashResultStatus.Approved);
+            window.RefreshCommand.Execute(null);
+
+            Assert.Equal(1, window.UpdateItems.ItemsCount);
         }
     }
 }

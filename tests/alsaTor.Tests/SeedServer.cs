@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using PluginResources.dataStructures;
 using repoInterface;
 using repoInterface.RepoController;
 using Xunit;
@@ -33,6 +36,22 @@ namespace alsaTor.Tests
                 controller.GetContainerList("acme_construction", projects[0]._id, (models, ex2) => architecture = models.First(m => m.name == "Architecture")));
             model = architecture;
             return controller;
+        }
+
+        /// <summary>
+        /// A StateManager with only the given parts: its constructor reads the plug-in name
+        /// through Utility, which needs WPF.
+        /// </summary>
+        internal static StateManager StateManager(RepoController controller, IProgramInteractionManager interactionManager = null)
+        {
+            FailUtilityLoadOnce();
+            var stateManager = (StateManager)FormatterServices.GetUninitializedObject(typeof(StateManager));
+            void Set(string property, object value) =>
+                typeof(StateManager).GetField($"<{property}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stateManager, value);
+            Set("Controller", controller);
+            Set("InteractionManager", interactionManager);
+            Set("PluginType", PluginType.ISSUES);
+            return stateManager;
         }
 
         internal static T Fetch<T>(Action<Action<T, RepoWebClientException>> call)

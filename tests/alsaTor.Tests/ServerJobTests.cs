@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Serialization;
 using PluginResources.dataStructures;
+using PluginResources.viewModels.customTickets.properties;
 using PluginResources.viewModels.helpers;
 using repoInterface;
 using repoInterface.RepoController;
@@ -27,19 +26,17 @@ namespace alsaTor.Tests
         public ServerJobTests()
         {
             controller = SeedServer.Connect(out model);
-
-            // StateManager's constructor reads the plug-in name through Utility, which needs WPF.
-            SeedServer.FailUtilityLoadOnce();
-            stateManager = (StateManager)FormatterServices.GetUninitializedObject(typeof(StateManager));
-            Set("Controller", controller);
-            Set("PluginType", PluginType.ISSUES);
+            stateManager = SeedServer.StateManager(controller);
         }
-
-        private void Set(string property, object value) =>
-            typeof(StateManager).GetField($"<{property}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stateManager, value);
 
         private IssueDetails Issue(string name) =>
             SeedServer.Fetch<List<IssueDetails>>(cb => controller.GetIssuesList(model, cb)).First(i => i.name == name);
+
+        private CustomTicket Ticket(string title)
+        {
+            string id = SeedServer.Fetch<IEnumerable<CustomTicket>>(cb => controller.GetCustomTicketsInModel(model, new string[0], "Created at", true, cb)).First(t => t.title == title)._id;
+            return SeedServer.Fetch<CustomTicket>(cb => controller.GetCustomTicket(model, id, cb));
+        }
 
         [Fact]
         public void IssueFieldEditGetsTheServersChangeCommentAndKeepsIt()
@@ -92,6 +89,29 @@ namespace alsaTor.Tests
             Assert.Equal(false, stored.properties["Safety critical"]);
             Assert.Equal(true, stored.modules["Inspection"]["Checked"]);
             Assert.Equal(new List<double> { 1, 2.5, 3 }, stored.GetPropertyValue<List<double>>("Location", "Inspection"));
+        }
+
+        /// <summary>
+        /// The custom-ticket property pages: a module value that only a template default filled is
+        /// cleared and then set, and a date cleared elsewhere leaves the picker on reload.
+        /// </summary>
+        [Fact]
+        public void PropertyPagesClearADefaultedModuleValueAndFollowADateClearedElsewhere()
+        {
+            CustomTicket handrail = Ticket("Handrail missing");
+            var inspector = new TextPropertyViewModel(new TemplateProperty { name = "Inspector", type = "text", @default = "Site team" }, "Inspection", handrail, stateManager, model);
+            inspector.Value = "";
+            inspector.Value = "jsmith";
+            Assert.Equal("jsmith", Ticket("Handrail missing").GetPropertyValue<string>("Inspector", "Inspection"));
+
+            CustomTicket slab = Ticket("Cracked slab edge");
+            var dueDate = new DatePropertyViewModel(new TemplateProperty { name = "Due Date", type = "date" }, "properties", slab, stateManager, model);
+            dueDate.OnTicketDetailsReady();
+            Assert.NotNull(dueDate.Value);
+            controller.UpdateCustomTicket(model, slab._id, "{\"properties\":{\"Due Date\":null}}", (t, ex) => Assert.Null(ex));
+            slab.SetDetails(Ticket("Cracked slab edge"));
+            dueDate.OnTicketDetailsReady();
+            Assert.Null(dueDate.Value);
         }
     }
 }

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using PluginResources.helpers.customTicketFilter;
+using PluginResources.helpers.ticketFilter;
+using PluginResources.viewModels.helpers;
 using PluginResources.viewModels.customTickets;
 using repoInterface.dataTypes.customTickets;
 using Xunit;
@@ -75,6 +77,20 @@ namespace alsaTor.Tests
             Assert.Equal(new[] { plainOpen }, all.Where(manager.TicketSatisfiesFilters));
             manager.TemplateFilters.First(f => f.templateId == "custom").IsActive = true;
             Assert.Equal(new[] { plainOpen, customOpen }, all.Where(manager.TicketSatisfiesFilters));
+        }
+
+        /// <summary>
+        /// A suggested chip highlights the typed text in its content, and shows whole without it.
+        /// </summary>
+        [Fact]
+        public void ASuggestedChipHighlightsTheTypedTextAndShowsWholeWithoutIt()
+        {
+            var chip = new FilterChip(FilterProperty.CreatedBy, "Ann");
+
+            chip.HightLightContent("by");
+            Assert.Equal(new[] { "Created ", "By", ": Ann" }, new[] { chip.HighlightPrefix, chip.Highlight, chip.HighlightPostfix });
+            chip.HightLightContent("Bob");
+            Assert.Equal(new[] { "", "", "Created By: Ann" }, new[] { chip.HighlightPrefix, chip.Highlight, chip.HighlightPostfix });
         }
     }
 }

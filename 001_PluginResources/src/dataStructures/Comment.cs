@@ -179,9 +179,9 @@ namespace PluginResources.dataStructures
 		private string GetDateCommentMessage(CommentAction commentAction)
 		{
 			// Dates are stored as epoch strings. Convert.ToInt64 throws on text that is not
-			// numeric, and an empty "to" string throws too.
+			// numeric; an empty end, such as a cleared date, is left out.
 			string from = !string.IsNullOrEmpty(comment.action.from) ? Utility.TimestampToString(Convert.ToInt64(comment.action.from)) : comment.action.from;
-			string to = comment.action.to != null ? Utility.TimestampToString(Convert.ToInt64(comment.action.to)) : comment.action.to;
+			string to = !string.IsNullOrEmpty(comment.action.to) ? Utility.TimestampToString(Convert.ToInt64(comment.action.to)) : comment.action.to;
 			return GetCommentMessage(from, to, comment.action.property);
 		}
 

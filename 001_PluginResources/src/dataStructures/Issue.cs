@@ -200,6 +200,7 @@ namespace PluginResources.dataStructures
 				ssBytes = value;
 				// The cached image is cleared so the next read decodes the new bytes.
 				_ss = null;
+				OnPropertyChanged("Screenshot");
 			}
 		}
 

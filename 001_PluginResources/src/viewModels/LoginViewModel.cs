@@ -159,6 +159,7 @@ namespace PluginResources.viewModels
 			// Blocks the calling thread until the version check callback runs; if that callback
 			// were marshalled back to this same thread it would never run.
 			waitLock.WaitOne();
+			waitLock.Dispose();
 
 			// OutOfDate still counts as supported: the user is told about the update but login
 			// goes ahead.
@@ -278,8 +279,8 @@ namespace PluginResources.viewModels
 				}
 
 				// Set even when the saved host did not match, so the box stays ticked for the
-				// restored username.
-				RememberCred = true;
+				// restored username; a cleared entry has no username and leaves it unticked.
+				RememberCred = !string.IsNullOrEmpty(Username);
 			}
 
 			return credentialsSaved;

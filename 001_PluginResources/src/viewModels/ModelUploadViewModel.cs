@@ -286,6 +286,7 @@ namespace PluginResources.viewModels
             catch (Exception e)
             {
                 Utility.ShowError(e.Message, "Application Error", null);
+                Uploading = false;
             }
         }
 
@@ -553,9 +554,8 @@ namespace PluginResources.viewModels
         {
             CanExportTextures = stateManager.InteractionManager.CanExportTextures;
 
-            // Textures are switched off whenever the new display style allows them, so the user
-            // opts in again each time.
-            if (CanExportTextures)
+            // Textures are switched off when the new display style can't export them.
+            if (!CanExportTextures)
             {
                 ExportTextures = false;
             }

@@ -83,12 +83,12 @@ namespace PluginResources.viewModels
                     waitLock.Wait();
                 }
 
-                // Namespace must be assigned before Title is raised, because Title reads
-                // Namespace.Model.name.
+                // Namespace and Ticket must be assigned before Title is raised, because Title
+                // reads Namespace.Model.name and Ticket.
                 Namespace = ns;
+                Ticket = ticket;
                 OnPropertyChanged(nameof(Title));
 
-                Ticket = ticket;
                 // Screenshot fetches start before the display is rebuilt; each fetch fills
                 // ScreenshotBytes later on the UI thread, so comments appear first and gain images
                 // afterwards.

@@ -478,6 +478,7 @@ namespace PluginResources.viewModels
                     }
                 );
             userJobWait.WaitOne();
+            userJobWait.Dispose();
             
             // Must finish before ReloadChips, which builds chips from the teamspace data fetched
             // here.

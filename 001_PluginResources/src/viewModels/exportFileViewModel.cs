@@ -259,6 +259,7 @@ namespace PluginResources.viewModels
             catch(Exception ex)
             {
                 Utility.ShowError(ex.Message, "Application Error");
+                UpdateExportStatus(false);
             }
         }
 
@@ -524,12 +525,12 @@ namespace PluginResources.viewModels
         }
         /// <summary>
         /// Refreshes texture support after a display style change and resets the texture option
-        /// whenever support is available.
+        /// when support is lost.
         /// </summary>
         private void OnDisplayStyleChanged(object sender, EventArgs e)
         {
             CanExportTextures = stateManager.InteractionManager.CanExportTextures;
-            if (CanExportTextures)
+            if (!CanExportTextures)
                 ExportTextures = false;
         }
         #endregion Event Handlers

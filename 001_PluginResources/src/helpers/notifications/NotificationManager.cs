@@ -27,8 +27,8 @@ namespace PluginResources.helpers.notifications
 
         public void ShowMessage(string message)
         {
-            // Throws if nothing is subscribed, because the event is invoked without a null check.
-            OnNewNotification(this, new NotificationEventArgs(message));
+            // With nothing subscribed the message is dropped.
+            OnNewNotification?.Invoke(this, new NotificationEventArgs(message));
         }
 
 

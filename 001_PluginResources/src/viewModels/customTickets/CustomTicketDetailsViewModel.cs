@@ -219,6 +219,8 @@ namespace PluginResources.viewModels.customTickets
 
 		private void SaveTicket()
 		{
+			// The callback completes the ticket posted, even if another one is shown by then.
+			CustomTicket ticket = this.ticket;
 			// Stops at the first invalid section, so only that section shows its error.
 			if (!ValidateTitle(TicketTitle) || !DataSections.All(s => s.Validate()))
 			{
@@ -237,10 +239,10 @@ namespace PluginResources.viewModels.customTickets
 				}
 				else
 				{
-					// Storing the id makes the ticket no longer new. Details are fetched again so
-					// that server-filled fields appear.
+					// Storing the id makes the ticket no longer new. Details are fetched again, if
+					// it is still shown, so that server-filled fields appear.
 					ticket._id = addedTicket._id;
-					FetchDetails();
+					if (ticket == this.ticket) FetchDetails();
 					stateManager.NewTicketCreated(nameSpace, ticket);
 				}
 				// The callback can arrive off the UI thread, so the UI state is changed through
@@ -254,6 +256,8 @@ namespace PluginResources.viewModels.customTickets
 
 		private void FetchDetails()
 		{
+			// The callback fills the ticket asked for, even if another one is shown by then.
+			CustomTicket ticket = this.ticket;
 			stateManager.Controller.GetCustomTicket(nameSpace.Model, ticket._id, delegate (CustomTicket updatedTicket, repoInterface.RepoWebClientException ex)
 			{
 				if (ex != null)

@@ -201,6 +201,7 @@ namespace PluginResources.viewModels.customTickets
             });
 
             templatesWait.WaitOne();
+            templatesWait.Dispose();
             OnPropertyChanged(nameof(Templates));
         }
 
@@ -260,12 +261,13 @@ namespace PluginResources.viewModels.customTickets
                     }
                     else
                     {
-                        customTicketModels.Clear();
-                        customTicketModels.AddRange(tickets);
-                        // Screen updates touch bound collections, so they are marshalled with
-                        // BeginInvoke. onTicketsLoad runs only after the screen is rebuilt.
+                        // The list and the screen updates touch state the UI thread uses, so they
+                        // are marshalled with BeginInvoke. onTicketsLoad runs only after the screen
+                        // is rebuilt.
                         BeginInvoke(new Action(() =>
                         {
+                            customTicketModels.Clear();
+                            customTicketModels.AddRange(tickets);
                             UpdateScreen();
                             onTicketsLoad?.Invoke();
                         }));

@@ -43,14 +43,16 @@ namespace PluginResources.viewModels.helpers
             if (this._enumType == null)
                 throw new InvalidOperationException("The EnumType must be specified.");
 
+            // A Nullable form lists the members of its enum.
+            Type enumType = Nullable.GetUnderlyingType(this._enumType) ?? this._enumType;
             var enumValues = new ArrayList();
-            foreach (FieldInfo fi in this._enumType.GetFields())
+            foreach (FieldInfo fi in enumType.GetFields())
             {
                 // An enum's GetFields also returns the instance field value__, which holds the
                 // underlying value. Skipping it leaves only the members, in declaration order.
                 if (!fi.Name.Equals("value__"))
                 {
-                    enumValues.Add(Enum.Parse(this._enumType, fi.Name));
+                    enumValues.Add(Enum.Parse(enumType, fi.Name));
 
                 }
             }

@@ -29,11 +29,12 @@ namespace PluginResources.viewModels.helpers
                 var content = ChipContent;
                 // The match ignores case. For example, "Created By: Ann" searched with "by" gives
                 // matchIndex 8, prefix "Created ", highlight "By" and postfix ": Ann".
+                // Without a match the whole content goes in the postfix, with nothing highlighted.
                 var matchIndex = content.IndexOf(text, StringComparison.InvariantCultureIgnoreCase);
-                var matchEndIndex = matchIndex + text.Length;
+                var matchEndIndex = matchIndex == -1 ? 0 : matchIndex + text.Length;
 
                 HighlightPrefix = matchIndex == -1? string.Empty : content.Substring(0, matchIndex);
-                Highlight = content.Substring(matchIndex, text.Length);
+                Highlight = matchIndex == -1 ? string.Empty : content.Substring(matchIndex, text.Length);
                 HighlightPostfix = matchEndIndex > content.Length ? string.Empty : content.Substring(matchEndIndex);
             }
             base.OnPropertyChanged(nameof(HighlightPrefix));

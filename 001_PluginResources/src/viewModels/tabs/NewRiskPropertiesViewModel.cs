@@ -62,6 +62,14 @@ namespace PluginResources.viewModels.tabs
             OnPropertyChanged("CurrentAssigned");
             OnPropertyChanged("Screenshot");
             OnPropertyChanged("DueDate");
+            OnPropertyChanged("Description");
+            OnPropertyChanged("RiskFactor");
+            OnPropertyChanged("AssociatedActivity");
+            OnPropertyChanged("ElementType");
+            OnPropertyChanged("ConstructionScope");
+            OnPropertyChanged("Location");
+            OnPropertyChanged("CurrentRiskLikelihood");
+            OnPropertyChanged("CurrentConsequence");
         }
 
         private void FillMitigationCriteria(Namespace ns)

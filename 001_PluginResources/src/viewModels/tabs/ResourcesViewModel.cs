@@ -189,6 +189,8 @@ namespace PluginResources.viewModels.tabs
         /// </summary>
         private void AttachResource(AddResourceEntry newEntry)
         {
+            // The reply belongs to this ticket, even if the tab shows another one by then.
+            Ticket attachedTicket = ticket;
             Action<Resource, RepoWebClientException> addResourceCallBack = (res, ex) =>
             {
                 if (ex != null)
@@ -199,12 +201,13 @@ namespace PluginResources.viewModels.tabs
                 {
                     BeginInvoke(new Action(() =>
                     {
-                        ResourceEntry refresh = ticket.AddResource(res);
+                        ResourceEntry refresh = attachedTicket.AddResource(res);
+                        if (attachedTicket != ticket) return;
 
                         // The server entry goes in at the pending row's position before that row
-                        // is removed, so the list order is kept.
+                        // is removed, so the list order is kept; without the row it goes last.
                         var index = Resources.IndexOf(newEntry);
-                        Resources.Insert(index, refresh);
+                        Resources.Insert(index == -1 ? Resources.Count : index, refresh);
                         Resources.Remove(newEntry);
                         TicketComment generatedComment = GenerateComment(res.name, res.user, true);
                         Parent.AddComment(generatedComment);

@@ -408,8 +408,10 @@ namespace PluginResources.viewModels.customTickets.clashDetection
             ClashReports.Clear();
             ClashReports.AddRange(stateManager.InteractionManager.GetClashReports());
             // Keeps the earlier selection if the report still exists, otherwise falls back to the
-            // first report, or to null when there are none.
-            SelectedReport = ClashReports.FirstOrDefault(r => r == selection) ?? ClashReports.FirstOrDefault();
+            // first report, or to null when there are none. A kept selection is paired again, as
+            // the setter skips an unchanged value.
+            var report = ClashReports.FirstOrDefault(r => r == selection) ?? ClashReports.FirstOrDefault();
+            if (report == SelectedReport) PopulateClashItems(); else SelectedReport = report;
         }
 
         /// <summary>
@@ -437,9 +439,9 @@ namespace PluginResources.viewModels.customTickets.clashDetection
                 if(ticket.type == SelectedTemplate.Id)
                 {
                     var guid = ticket.GetPropertyValue<string>("GUID", "clash");
-                    // Dictionary.Add throws if two tickets of this template carry the same clash
-                    // GUID.
-                    ticketsById.Add(guid, ticket);
+                    // A ticket without a clash GUID pairs with no clash, and of two tickets with
+                    // the same GUID the first is kept.
+                    if (guid != null && !ticketsById.ContainsKey(guid)) ticketsById.Add(guid, ticket);
                 }
             }
 

@@ -69,11 +69,14 @@ namespace PluginResources.viewModels.customTickets.properties
 
         public override void DeserializeValue()
         {
-            // Dates that are zero or missing leave Value unchanged, so a previous date stays in
-            // the picker.
+            // Dates that are zero or missing clear the picker.
             if (GetTicketValue() is long l && l != 0L)
             {
                 Value = DateTimeHelper.GetDateTimeFromEpoch(l);
+            }
+            else
+            {
+                Value = null;
             }
             OnPropertyChanged(nameof(HasValue));
         }

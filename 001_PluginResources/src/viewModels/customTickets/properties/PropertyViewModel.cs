@@ -145,6 +145,10 @@ namespace PluginResources.viewModels.customTickets.properties
             }
             else
             {
+                // The module's dictionary is missing when the value was only the template default.
+                if (!ticket.modules.ContainsKey(dataSectionName))
+                    ticket.modules.Add(dataSectionName, new Dictionary<string, object>());
+
                 if (IsNewTicket)
                     ticket.modules[dataSectionName].Remove(Name);
                 else

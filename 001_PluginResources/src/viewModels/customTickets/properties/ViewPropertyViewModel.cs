@@ -111,7 +111,7 @@ namespace PluginResources.viewModels.customTickets.properties
         public ICommand UpdateViewpointCommand => updateViewpointCommand ?? (updateViewpointCommand = new RelayCommand(x =>
         {
             // The request to the server goes out later, through Base64Data, once the screenshot
-            // arrives.
+            // arrives; the screenshot is asked for once the new camera and planes are set.
             stateManager.InteractionManager.SaveViewPoint(model.Units, viewpoint =>
             {
                 SetValueIfNull();
@@ -124,11 +124,8 @@ namespace PluginResources.viewModels.customTickets.properties
                 View.state = null;
                 OnPropertyChanged(nameof(HasViewpoint));
                 OnPropertyChanged(nameof(IsEnabled));
+                CreateScreenshot();
             });
-
-            // The screenshot is requested right after SaveViewPoint is called. If SaveViewPoint
-            // completes later, its callback may run after the screenshot has been captured.
-            CreateScreenshot();
         }));
 
         // ----------------------------------------------------------------------------------------------------------------
