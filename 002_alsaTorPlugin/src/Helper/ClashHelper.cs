@@ -112,14 +112,14 @@ namespace _alsaTorPlugin.Helper
                         }
 
                         // A missing or unparsable date becomes the epoch-0 time from
-                        // DateTimeHelper, and that value is compared and written. Parsing uses the
-                        // current culture.
+                        // DateTimeHelper, and that value is compared and written; an unset original
+                        // time counts as epoch 0. Parsing uses the current culture.
                         if (!DateTime.TryParse(updatedRes.ApprovalDate, out var newAppTime))
                         {
                             newAppTime = DateTimeHelper.GetDateTimeFromEpoch(0).Value;
                         }
 
-                        if (newAppTime != originalRes.ApprovedTime)
+                        if (newAppTime != (originalRes.ApprovedTime ?? DateTimeHelper.GetDateTimeFromEpoch(0).Value))
                         {
                             tests.TestsEditResultApprovedTime(originalRes, newAppTime);
                         }

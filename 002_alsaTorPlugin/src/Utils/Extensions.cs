@@ -148,7 +148,7 @@ namespace _alsaTorPlugin.Utils
                 Name = clashResult.DisplayName,
                 Status = clashResult.Status != ClashResultStatus.New ? clashResult.Status.ToString() : "Active",
                 ApprovedBy = string.IsNullOrWhiteSpace(clashResult.ApprovedBy) ? null : clashResult.ApprovedBy,
-                ApprovalDate = DateTimeHelper.GetEpochFromDateTime(clashResult.ApprovedTime.Value) == 0 ? null : clashResult.ApprovedTime.Value.ToString("yyyy/MM/dd HH:mm"),
+                ApprovalDate = clashResult.ApprovedTime == null || DateTimeHelper.GetEpochFromDateTime(clashResult.ApprovedTime.Value) == 0 ? null : clashResult.ApprovedTime.Value.ToString("yyyy/MM/dd HH:mm"),
                 AssignedTo = string.IsNullOrWhiteSpace(clashResult.AssignedTo) ? null : clashResult.AssignedTo,
                 Group = groupName,
                 ClashPoint = clashResult.Center.Multiply(scaleFactor).ToOpenGLCoords().To3DRepoPoint(),

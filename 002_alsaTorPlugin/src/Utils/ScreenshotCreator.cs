@@ -13,7 +13,7 @@ namespace _alsaTorPlugin.Utils
     /// </summary>
     class ScreenshotCreator
     {
-        private const string pngFileExtensionConst = ".png";
+        private const string jpgFileExtensionConst = ".jpg";
         private const string imageOptionsConst = "lcodpimage";
         private const string imageFormatConst = "export.image.format";
         private const string imagePngConst = "lcodpexpng";
@@ -29,7 +29,7 @@ namespace _alsaTorPlugin.Utils
             this.document = activeDocument;
             // Tick count makes the file name unique per instance; one instance always reuses the
             // same path, so a second screenshot overwrites the first.
-            tempImagePath = Path.Combine(Path.GetTempPath(), DateTime.Now.Ticks + pngFileExtensionConst);
+            tempImagePath = Path.Combine(Path.GetTempPath(), DateTime.Now.Ticks + jpgFileExtensionConst);
             var imageEncoders = ImageCodecInfo.GetImageEncoders();
             // The JPEG encoder is looked up once per instance and reused for each screenshot.
             this.jpegCodec = imageEncoders.FirstOrDefault(codec => codec.FormatID == ImageFormat.Jpeg.Guid);
