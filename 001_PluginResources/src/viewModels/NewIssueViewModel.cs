@@ -34,8 +34,8 @@ namespace PluginResources.viewModels
 
 		protected override void SubmitTicket()
 		{
-			// SubmittingTicket stays true until posting fails or the form is reset. A failed
-			// screenshot or viewpoint does not clear it here.
+			// SubmittingTicket stays true until posting, the screenshot or the viewpoint fails, or
+			// the form is reset.
 			SubmittingTicket = true;
 			var newIssue = new IssueDetails
 			{
@@ -70,6 +70,7 @@ namespace PluginResources.viewModels
 				catch (Exception ee)
 				{
 					Utility.ShowError(ee.Message, "Application Error", null);
+					SubmittingTicket = false;
 				}
 			}
 			else
@@ -94,6 +95,7 @@ namespace PluginResources.viewModels
 			catch (Exception exView)
 			{
 				Utility.ShowError(exView.Message, "Application Error", null);
+				SubmittingTicket = false;
 			}
 		}
 

@@ -98,6 +98,7 @@ namespace PluginResources.viewModels
                 catch (Exception e)
                 {
                     Utility.ShowError(e.Message, "Application Error");
+                    SubmittingTicket = false;
                 }
             }
             else
@@ -121,6 +122,7 @@ namespace PluginResources.viewModels
             catch(Exception e)
             {
                 Utility.ShowError(e.Message, "Application Error");
+                SubmittingTicket = false;
             }
         }
 

@@ -205,7 +205,7 @@ namespace PluginResources.viewModels.helpers
             if (!string.IsNullOrEmpty(level))
             {
                 // int.Parse throws on text that is not an integer, and a number outside the enum
-                // becomes a Levels value with no named field.
+                // becomes a Levels value with no named field, which gives a null description.
                 description = GetRiskLevelString((Levels)int.Parse(level));
             }
 
@@ -214,10 +214,10 @@ namespace PluginResources.viewModels.helpers
 
         internal static string GetRiskLevelString(Enum val)
         {
-            // The is-pattern match is false only when the attribute lookup is not a
-            // DescriptionAttribute array; a member without a Description gives an empty array, so
-            // FirstOrDefault yields null then.
-            if (val.GetType().GetField(val.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false) is DescriptionAttribute[] attributes)
+            // The is-pattern match is false when the value has no named member or the attribute
+            // lookup is not a DescriptionAttribute array; a member without a Description gives an
+            // empty array, so FirstOrDefault yields null then.
+            if (val.GetType().GetField(val.ToString())?.GetCustomAttributes(typeof(DescriptionAttribute), false) is DescriptionAttribute[] attributes)
             {
                 return attributes.FirstOrDefault()?.Description;
             }
