@@ -35,9 +35,8 @@ namespace PluginResources.helpers.behaviours
         {
             if (target is WebView2 webView)
             {
-                string newValue = e.NewValue as string;
-                string newUrl = newValue;
-                if (newValue != null && Uri.IsWellFormedUriString(newUrl, UriKind.Absolute))
+                string newUrl = e.NewValue as string;
+                if (newUrl != null && Uri.IsWellFormedUriString(newUrl, UriKind.Absolute))
                 {
                     webView.Source = new Uri(newUrl);
                 }
