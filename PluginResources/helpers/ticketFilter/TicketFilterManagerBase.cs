@@ -26,9 +26,9 @@ namespace PluginResources.helpers.ticketFilter
         /// </summary>
         public void UpdateFilter(FilterProperty property, string value, bool isAdd)
         {
-            if (filters.TryGetValue(property, out PropertyFilterBase<V> filterToRemove))
+            if (filters.TryGetValue(property, out PropertyFilterBase<V> existingFilter))
             {
-                filterToRemove.UpdateFilter(value, isAdd);
+                existingFilter.UpdateFilter(value, isAdd);
             }
             else
             {
