@@ -61,14 +61,14 @@ namespace PluginResources.viewModels
         
         private void ProjectUnitsChanged(object sender, ProjectUnitsChangedEventArgs args)
         {
-            UpdatSelectedtUnits(args.ProjectUnits);
+            UpdateSelectedUnits(args.ProjectUnits);
         }
 
         /// <summary>
         /// Selects the list entry matching the project units; INVALID warns the user, falls back to
         /// metres and stops following project units.
         /// </summary>
-        private void UpdatSelectedtUnits(Units projUnits)
+        private void UpdateSelectedUnits(Units projUnits)
         {
             if (projUnits == Units.INVALID)
             {
@@ -435,7 +435,7 @@ namespace PluginResources.viewModels
                 {
                     stateManager.InteractionManager.ProjectUnitsChanged += ProjectUnitsChanged;
                     Units projUnits = stateManager.InteractionManager.GetProjectUnits();
-                    UpdatSelectedtUnits(projUnits);
+                    UpdateSelectedUnits(projUnits);
                 }
                 else
                 {
