@@ -100,7 +100,7 @@ namespace PluginResources.viewModels
 						// while _tsList is still empty.
 						waitLock.Set();
 
-						BeginInvoke(new Action(() =>
+						BeginInvoke(() =>
 						{
 							if (ex != null)
 								Utility.ShowError("Failed to fetch teamspaces", "Unexpected Error", ex);
@@ -124,10 +124,10 @@ namespace PluginResources.viewModels
 										if (stream != null)
 										{
 											byte[] bytes = Utility.StreamToBytes(stream);
-											BeginInvoke(new Action(() =>
+											BeginInvoke(() =>
 											{
 												tsInfo.Avatar = Utility.BytesToBitImage(bytes);
-											}));
+											});
 										}
 									});
 								}
@@ -137,7 +137,7 @@ namespace PluginResources.viewModels
 							// current teamspace and project.
 							SetViewAfterRefresh(loadLastView);
 							CanRefresh = true;
-						}));
+						});
 					});
 
 				waitLock.Wait();
@@ -372,7 +372,7 @@ namespace PluginResources.viewModels
 					}
 					modelInfo.IsFavourite = false;
 
-					BeginInvoke(new Action(ApplySearchFilter));
+					BeginInvoke(ApplySearchFilter);
 				});
 			}
 			else
@@ -386,7 +386,7 @@ namespace PluginResources.viewModels
 					}
 					modelInfo.IsFavourite = true;
 
-					BeginInvoke(new Action(ApplySearchFilter));
+					BeginInvoke(ApplySearchFilter);
 				});
 			}
 		}
