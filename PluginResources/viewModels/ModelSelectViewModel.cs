@@ -504,7 +504,7 @@ namespace PluginResources.viewModels
 			get
 			{
 				if (CurrentTS == null)
-					return string.Format("Select a Teamspace:", Array.Empty<object>());
+					return string.Format("Select a Teamspace:");
 				else if (CurrentProj == null)
 					return string.Format("Select a Project ({0}):", currentTeamspace.Name);
 				else
