@@ -106,7 +106,7 @@ namespace PluginResources.viewModels
 
                 foreach (var element in Items)
                 {
-                    if (elements.All(v => !(v.Id == element.Id)))
+                    if (elements.All(v => v.Id != element.Id))
                     {
                         removeAtEnd.Add(element);
                     }
@@ -120,7 +120,7 @@ namespace PluginResources.viewModels
 
             foreach (var element in elements)
             {
-                if (Items.All(i => !(i.Id == element.Id)))
+                if (Items.All(i => i.Id != element.Id))
                     Items.Add(new Exportable2DViewViewModel(element));
             }
 
