@@ -114,29 +114,29 @@ namespace PluginResources.viewModels
             (CurrentPageViewModel as NewIssueViewModel).SetNamespace(ns);
         }
 
-        private void NewIssueCreated(Namespace ns, ITicketModel newIssue)
+        private void NewIssueCreated(Namespace ns, ITicketModel issueDetails)
         {
-            IssuesListViewModel risksList = GetPage(PageType.TICKETS) as IssuesListViewModel;
-            Issue newRisk = new Issue(newIssue as IssueDetails, ns.Jobs, stateManager.Controller.GetUsername());
-            risksList.AddTicket(newRisk);
-            IssueSelected(ns, newRisk);
+            IssuesListViewModel issuesList = GetPage(PageType.TICKETS) as IssuesListViewModel;
+            Issue newIssue = new Issue(issueDetails as IssueDetails, ns.Jobs, stateManager.Controller.GetUsername());
+            issuesList.AddTicket(newIssue);
+            IssueSelected(ns, newIssue);
         }
 
         private void IssueListView(Namespace nameSpace)
         {
             SwitchToPage(PageType.TICKETS);
-            IssuesListViewModel risksList = CurrentPageViewModel as IssuesListViewModel;
+            IssuesListViewModel issuesList = CurrentPageViewModel as IssuesListViewModel;
             if (nameSpace != null)
             {
-                risksList.SetNamespace(nameSpace);
+                issuesList.SetNamespace(nameSpace);
             }
             else
             {
                 // Reselects by position after the refresh; out-of-range indices, including -1,
                 // leave nothing selected.
-                int selectedTicketIndex = risksList.TicketsList.IndexOf(risksList.CurrentlySelected);
-                risksList.UpdateDisplayedTickets();
-                risksList.CurrentlySelected = risksList.TicketsList.ElementAtOrDefault(selectedTicketIndex);
+                int selectedTicketIndex = issuesList.TicketsList.IndexOf(issuesList.CurrentlySelected);
+                issuesList.UpdateDisplayedTickets();
+                issuesList.CurrentlySelected = issuesList.TicketsList.ElementAtOrDefault(selectedTicketIndex);
             }
         }
 
