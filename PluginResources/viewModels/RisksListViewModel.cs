@@ -97,15 +97,15 @@ namespace PluginResources.viewModels
             
             // Every mitigation status is active by default except these two, which start unchecked
             // and so hidden.
-            var defaultRisksToShow = new List<string>() { RiskHelper.GetRiskLevelString(RiskLevels.AGREED_FULLY), RiskHelper.GetRiskLevelString(RiskLevels.VOID) };
+            var hiddenByDefault = new List<string>() { RiskHelper.GetRiskLevelString(RiskLevels.AGREED_FULLY), RiskHelper.GetRiskLevelString(RiskLevels.VOID) };
             foreach (string mitigationLevel in RiskHelper.GetRiskLevelStrings<RiskLevels>())
             {
-                FilterChip risks = new FilterChip(FilterProperty.MitigationStatus, mitigationLevel);
-                FilterChips.Add(risks);
-                if(defaultRisksToShow.Any(m => m == mitigationLevel) == false)
+                FilterChip statusChip = new FilterChip(FilterProperty.MitigationStatus, mitigationLevel);
+                FilterChips.Add(statusChip);
+                if(hiddenByDefault.Any(m => m == mitigationLevel) == false)
                 {
-                    risks.IsChecked = true;
-                    filterManager.UpdateFilter(risks.FilterProperty, risks.FilterValue, true);
+                    statusChip.IsChecked = true;
+                    filterManager.UpdateFilter(statusChip.FilterProperty, statusChip.FilterValue, true);
                 }
             }
             if (Namespace.Jobs != null)
@@ -126,11 +126,11 @@ namespace PluginResources.viewModels
                 FilterProperty.ResidualLikelihood, FilterProperty.ResidualConsequence, FilterProperty.ResidualLevelOfRisk, FilterProperty.OverallLevelOfRisk };
             // One chip per level value for each of the seven level fields; with 5 levels that
             // makes 35 chips.
-            foreach(string li in RiskHelper.GetRiskLevelStrings<Levels>())
+            foreach(string level in RiskHelper.GetRiskLevelStrings<Levels>())
             {
-                foreach(FilterProperty lli in levels)
+                foreach(FilterProperty levelProperty in levels)
                 {
-                    FilterChip riskLevels = new FilterChip(lli, li);
+                    FilterChip riskLevels = new FilterChip(levelProperty, level);
                     FilterChips.Add(riskLevels);
                 }
             }
