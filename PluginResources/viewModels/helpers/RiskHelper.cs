@@ -27,23 +27,22 @@ namespace PluginResources.viewModels.helpers
                 return Levels.UNSET;
             }
 
-            // The name says product but the code adds the two ints, so the thresholds apply to the
-            // sum: a sum of 7 or more is VERY_HIGH, 6 is HIGH, 3 to 5 is MODERATE, 2 is LOW, and 1
-            // or less is VERY_LOW.
-            int product = likelihood + consequence;
-            if (product > 6)
+            // The thresholds apply to the sum of the two ints: a sum of 7 or more is VERY_HIGH, 6 is
+            // HIGH, 3 to 5 is MODERATE, 2 is LOW, and 1 or less is VERY_LOW.
+            int sum = likelihood + consequence;
+            if (sum > 6)
             {
                 return Levels.VERY_HIGH;
             }
-            else if (product > 5)
+            else if (sum > 5)
             {
                 return Levels.HIGH;
             }
-            else if (product > 2)
+            else if (sum > 2)
             {
                 return Levels.MODERATE;
             }
-            else if (product > 1)
+            else if (sum > 1)
             {
                 return Levels.LOW;
             }
