@@ -22,7 +22,7 @@ namespace PluginResources.viewModels.helpers
         {
             // An unset input on either side (-1) makes the whole result UNSET before any
             // thresholds are checked.
-            if (likelihood == -1 || consequence == -1)
+            if (likelihood == (int)Levels.UNSET || consequence == (int)Levels.UNSET)
             {
                 return Levels.UNSET;
             }
