@@ -291,14 +291,14 @@ namespace PluginResources.viewModels
             }
             set
             {
-                var propNameL = "name";
+                var propName = "name";
                 // Changes are sent to the server only when the value differs, so rebinding the
                 // same title does not post an update.
                 if (Ticket.TicketDetails.name != value)
                 {
                     Ticket.TicketDetails.name = value;
                     OnPropertyChanged(nameof(TicketTitle));
-                    Ticket.TicketDetails.UpdateTicketProperty(stateManager, Namespace.Model, propNameL,
+                    Ticket.TicketDetails.UpdateTicketProperty(stateManager, Namespace.Model, propName,
                         TicketTitle, AddComment);
                 }
             }
