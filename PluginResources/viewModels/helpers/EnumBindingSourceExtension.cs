@@ -57,7 +57,7 @@ namespace PluginResources.viewModels.helpers
                 }
             }
 
-            return ((IEnumerable)enumValues);
+            return enumValues;
         }
     }
 }

@@ -97,7 +97,7 @@ namespace PluginResources.viewModels.helpers
                 string inner = JSONHelper.CreatePropertyJSON(propName, propValue);
                 // For section "safety", the result is {"modules":{"safety":{propName:value}}},
                 // built from the inside out.
-                string second = JSONHelper.CreatePropertyJSON(dataSection, inner.ToString());
+                string second = JSONHelper.CreatePropertyJSON(dataSection, inner);
                 json = JSONHelper.CreatePropertyJSON("modules", second);
             }
             stateManager.Controller.UpdateCustomTicket(model, customTicket._id, json, delegate (CustomTicket addedTicket, repoInterface.RepoWebClientException ex)
