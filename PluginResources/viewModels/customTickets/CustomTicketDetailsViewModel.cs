@@ -247,10 +247,10 @@ namespace PluginResources.viewModels.customTickets
 				}
 				// The callback can arrive off the UI thread, so the UI state is changed through
 				// BeginInvoke.
-				BeginInvoke((System.Action) (() => {
+				BeginInvoke(() => {
 					CanSave = true;
 					OnPropertyChanged(nameof(IsNewTicket));
-				}));
+				});
 			});
 		}
 
@@ -268,7 +268,7 @@ namespace PluginResources.viewModels.customTickets
 				{
 					// Ticket data and the section notifications are applied on the UI thread, in
 					// one step.
-					BeginInvoke((System.Action) (() => {
+					BeginInvoke(() => {
 						ticket.SetDetails(updatedTicket);
 
 						foreach (DataSectionViewModel viewModel in DataSections)
@@ -277,7 +277,7 @@ namespace PluginResources.viewModels.customTickets
 						}
 
 						OnPropertyChanged(nameof(Title));
-					}));
+					});
 
 				}
 			});

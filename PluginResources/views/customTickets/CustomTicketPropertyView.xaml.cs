@@ -44,7 +44,7 @@ namespace PluginResources.views.customTickets
 
         private void NumTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if ((sender as TextBox) is TextBox textBox)
+            if (sender is TextBox textBox)
             {
                 // Whitespace-only text is replaced with null, so a cleared field holds no value
                 // rather than blanks.
@@ -81,7 +81,7 @@ namespace PluginResources.views.customTickets
 
         private void NumTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            if ((sender as TextBox) is TextBox textBox)
+            if (sender is TextBox textBox)
             {
                 if (!NumTextInputValid(textBox, e.Text))
                 {
@@ -95,7 +95,7 @@ namespace PluginResources.views.customTickets
             // Pasted text goes through the same check as typed input, and a failed check cancels
             // the paste.
             string pastedText = e.DataObject.GetData(typeof(string)).ToString();
-            if ((sender as TextBox) is TextBox textBox)
+            if (sender is TextBox textBox)
             {
                 if (!NumTextInputValid(textBox, pastedText))
                 {

@@ -218,7 +218,7 @@ namespace PluginResources.viewModels.customTickets.properties
             string jsonString = GetTicketValue()?.ToString();
             if (jsonString != null)
             {
-                value = JSONHelper.DeserializeJson<List<double>>((string)jsonString);
+                value = JSONHelper.DeserializeJson<List<double>>(jsonString);
                 // Only the base "Pin" property starts selected, and only where the host supports
                 // pins.
                 isSelected = IsHostSupported && IsBaseProperty && Name == "Pin";
