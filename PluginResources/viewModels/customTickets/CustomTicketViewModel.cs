@@ -48,10 +48,9 @@ namespace PluginResources.viewModels.customTickets
                 .ToList();
             }
 
-            bool isClosed;
-            if (isClosed = status is string strStatus && completedStatus.Any(s => s == strStatus))
+            if (status is string strStatus && completedStatus.Any(s => s == strStatus))
             {
-                return isClosed;
+                return true;
             }
             else if (ticket.modules.TryGetValue("safetibase", out Dictionary<string, object> safetibaseModuleProps))
             {
