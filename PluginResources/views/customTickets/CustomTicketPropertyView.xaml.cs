@@ -35,11 +35,11 @@ namespace PluginResources.views.customTickets
                 return;
             }
 
-            ImageWindow imagePage = new ImageWindow
+            ImageWindow imageWindow = new ImageWindow
             {
                 DataContext = DataContext
             };
-            imagePage.Show();
+            imageWindow.Show();
         }
 
         private void NumTextBox_TextChanged(object sender, TextChangedEventArgs e)

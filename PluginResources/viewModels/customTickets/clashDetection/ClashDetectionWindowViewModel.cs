@@ -286,8 +286,8 @@ namespace PluginResources.viewModels.customTickets.clashDetection
                     // Prepare for batch posting the new tickets
                     for (var j = i; j < i + batchSize && j < toPost.Length; ++j)
                     {
-                        var tuple = toPost[j];
-                        ticketsToPost.Add(tuple.clashTicketTuple.GetTicketObjToImport(SelectedTemplate.template, stateManager.InteractionManager, model.Units));
+                        var item = toPost[j];
+                        ticketsToPost.Add(item.clashTicketTuple.GetTicketObjToImport(SelectedTemplate.template, stateManager.InteractionManager, model.Units));
                     }
 
                     // Send the request to the server
@@ -335,8 +335,8 @@ namespace PluginResources.viewModels.customTickets.clashDetection
                         // Prepare for batch updating the existing tickets
                         for (var j = i; j < i + batchSize && j < toUpdate.Length; ++j)
                         {
-                            var tuple = toUpdate[j];
-                            ticketsToUpdate.Add(tuple.clashTicketTuple.GetChangesToTicket(SelectedTemplate.template));
+                            var item = toUpdate[j];
+                            ticketsToUpdate.Add(item.clashTicketTuple.GetChangesToTicket(SelectedTemplate.template));
                         }
 
                         // Send request to the server

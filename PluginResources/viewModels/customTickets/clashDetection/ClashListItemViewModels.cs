@@ -70,10 +70,10 @@ namespace PluginResources.viewModels.customTickets.clashDetection
         internal readonly ClashTicketTuple clashTicketTuple;
         private readonly Action selectedChanged;
 
-        internal ClashListItemViewModel(ClashTicketTuple clashListItem, SyncMode syncMode, Action selectedChanged = null)
+        internal ClashListItemViewModel(ClashTicketTuple clashTicketTuple, SyncMode syncMode, Action selectedChanged = null)
         {
             this.syncMode = syncMode;
-            this.clashTicketTuple = clashListItem;
+            this.clashTicketTuple = clashTicketTuple;
             this.selectedChanged = selectedChanged;
             InitializeProperties();
         }
