@@ -201,13 +201,13 @@ namespace PluginResources.viewModels.tabs
                 {
                     BeginInvoke(new Action(() =>
                     {
-                        ResourceEntry refresh = attachedTicket.AddResource(res);
+                        ResourceEntry addedEntry = attachedTicket.AddResource(res);
                         if (attachedTicket != ticket) return;
 
                         // The server entry goes in at the pending row's position before that row
                         // is removed, so the list order is kept; without the row it goes last.
                         var index = Resources.IndexOf(newEntry);
-                        Resources.Insert(index == -1 ? Resources.Count : index, refresh);
+                        Resources.Insert(index == -1 ? Resources.Count : index, addedEntry);
                         Resources.Remove(newEntry);
                         TicketComment generatedComment = GenerateComment(res.name, res.user, true);
                         Parent.AddComment(generatedComment);
@@ -270,9 +270,9 @@ namespace PluginResources.viewModels.tabs
                         BeginInvoke(new Action(() =>
                         {
                             // The row to remove is found by the id the server returns.
-                            ResourceEntry refresh = ticket.RemoveResourceById(res._id);
+                            ResourceEntry removedEntry = ticket.RemoveResourceById(res._id);
 
-                            Resources.Remove(refresh);
+                            Resources.Remove(removedEntry);
                             TicketComment generatedComment = GenerateComment(res.name, res.user, false);
                             Parent.AddComment(generatedComment);
                         }));
