@@ -208,8 +208,8 @@ namespace PluginResources.viewModels.tabs
                 // DateTimeOffset.Parse throws on null or unparsable text, and input without an
                 // offset is read as local time. The value is stored as Unix milliseconds; for
                 // example, 1970-01-02T00:00:00Z becomes 86400000.
-                var fetchDate = DateTimeOffset.Parse(value);
-                long timestamp = fetchDate.ToUnixTimeMilliseconds();
+                var dueDate = DateTimeOffset.Parse(value);
+                long timestamp = dueDate.ToUnixTimeMilliseconds();
                 if (ticket.TicketDetails.due_date != timestamp)
                 {
                     ticket.TicketDetails.due_date = timestamp;
