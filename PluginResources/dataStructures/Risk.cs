@@ -41,7 +41,7 @@ namespace PluginResources.dataStructures
 			VerticalContentAlignment = VerticalAlignment.Center
 		};
 
-		public override string IconColor => RiskHelper.GetRiskLeveLColor(OverallLevelOfRisk);
+		public override string IconColor => RiskHelper.GetRiskLevelColor(OverallLevelOfRisk);
 
 		public override string IconFont => "/PluginResources;component/resources/fonts/#Font Awesome 5 Free Regular";
 
@@ -62,7 +62,7 @@ namespace PluginResources.dataStructures
 			VerticalAlignment = VerticalAlignment.Center
 		};
 
-		public string TreatmentIconColor => RiskHelper.GetRiskLeveLColor(ResidualLevelOfRisk);
+		public string TreatmentIconColor => RiskHelper.GetRiskLevelColor(ResidualLevelOfRisk);
 
 		public Risk(ITicketDetails info, List<JobInfo> jobs, string loggedInUser) : base(info, jobs, loggedInUser)
 		{

@@ -18,7 +18,7 @@ namespace PluginResources.viewModels.designTime
 	{
 		public string RiskLevelColor
 		{
-			get { return RiskHelper.GetRiskLeveLColor(TreatedLevelofRisk); }
+			get { return RiskHelper.GetRiskLevelColor(TreatedLevelofRisk); }
 		}
 
 		public bool HasBasicEditRights
@@ -65,7 +65,7 @@ namespace PluginResources.viewModels.designTime
 	{
 		public string RiskLevelColor
 		{
-			get { return RiskHelper.GetRiskLeveLColor(LevelofRisk); }
+			get { return RiskHelper.GetRiskLevelColor(LevelofRisk); }
 		}
 
 		public bool HasBasicEditRights

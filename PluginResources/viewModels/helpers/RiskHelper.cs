@@ -160,7 +160,7 @@ namespace PluginResources.viewModels.helpers
             }
         }
 
-        internal static string GetRiskLeveLColor(Levels riskLevel)
+        internal static string GetRiskLevelColor(Levels riskLevel)
         {
             switch (riskLevel)
             {

@@ -199,7 +199,7 @@ namespace PluginResources.viewModels.tabs
         /// </summary>
         public Levels LevelofRisk => RiskHelper.CalculateLevelOfRisk(CurrentConsequence, CurrentRiskLikelihood);
 
-        public string RiskLevelColor => RiskHelper.GetRiskLeveLColor(LevelofRisk);
+        public string RiskLevelColor => RiskHelper.GetRiskLevelColor(LevelofRisk);
 
         private string associatedActivity;
         public string AssociatedActivity

@@ -117,13 +117,13 @@ namespace PluginResources.viewModels.tabs
         /// Same calculation as TreatedLevelofRisk, repeated here to pick the icon colour.
         /// </summary>
         public string TreatmentIconColor =>
-            RiskHelper.GetRiskLeveLColor(RiskHelper.CalculateLevelOfRisk(CurrentTreatedRiskLikelihood,
+            RiskHelper.GetRiskLevelColor(RiskHelper.CalculateLevelOfRisk(CurrentTreatedRiskLikelihood,
                 CurrentTreatedRiskConsequence));
 
         public Levels TreatedLevelofRisk =>
             RiskHelper.CalculateLevelOfRisk(CurrentTreatedRiskLikelihood, CurrentTreatedRiskConsequence);
 
-        public string RiskLevelColor => RiskHelper.GetRiskLeveLColor(TreatedLevelofRisk);
+        public string RiskLevelColor => RiskHelper.GetRiskLevelColor(TreatedLevelofRisk);
 
         private RiskLevels currentTreatmentStatus;
         public RiskLevels CurrentTreatmentStatus

@@ -263,7 +263,7 @@ namespace PluginResources.viewModels.tabs
         {
             get
             {
-                return RiskHelper.GetRiskLeveLColor(LevelofRisk);
+                return RiskHelper.GetRiskLevelColor(LevelofRisk);
             }
         }
 
