@@ -205,7 +205,7 @@ namespace PluginResources.viewModels
                     PopulatedEventArgs args = (PopulatedEventArgs)x;
                     foreach (FilterChip c in args.Data)
                     {
-                        c.HightLightContent(SearchField);
+                        c.HighlightContent(SearchField);
                     }
                 }));
             }

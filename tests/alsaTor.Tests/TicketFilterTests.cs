@@ -87,9 +87,9 @@ namespace alsaTor.Tests
         {
             var chip = new FilterChip(FilterProperty.CreatedBy, "Ann");
 
-            chip.HightLightContent("by");
+            chip.HighlightContent("by");
             Assert.Equal(new[] { "Created ", "By", ": Ann" }, new[] { chip.HighlightPrefix, chip.Highlight, chip.HighlightPostfix });
-            chip.HightLightContent("Bob");
+            chip.HighlightContent("Bob");
             Assert.Equal(new[] { "", "", "Created By: Ann" }, new[] { chip.HighlightPrefix, chip.Highlight, chip.HighlightPostfix });
         }
     }

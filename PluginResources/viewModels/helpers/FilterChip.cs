@@ -15,7 +15,7 @@ namespace PluginResources.viewModels.helpers
         /// Splits ChipContent into prefix, match and postfix so the matched text can be shown
         /// highlighted.
         /// </summary>
-        internal void HightLightContent(string text)
+        internal void HighlightContent(string text)
         {
             if (string.IsNullOrEmpty(text))
             {
