@@ -108,11 +108,11 @@ namespace PluginResources.viewModels
 				return;
 			}
 			if(createdIssue != null)
-				BeginInvoke(new Action(() =>
+				BeginInvoke(() =>
 				{
 					stateManager.NewTicketCreated(Namespace, createdIssue);
 					InitialiseData();
-				}));
+				});
 		}
 
 		protected override void SetImageData(Tuple<string, byte[]> imgData)

@@ -139,11 +139,11 @@ namespace PluginResources.viewModels
             {
                 // The notice and form reset go through BeginInvoke rather than running on the
                 // callback's thread.
-                BeginInvoke(new Action(() =>
+                BeginInvoke(() =>
                 {
                     stateManager.NewTicketCreated(Namespace, createdRisk);
                     InitialiseData();
-                }));
+                });
             }
         }
 

@@ -264,13 +264,13 @@ namespace PluginResources.viewModels.customTickets
                         // The list and the screen updates touch state the UI thread uses, so they
                         // are marshalled with BeginInvoke. onTicketsLoad runs only after the screen
                         // is rebuilt.
-                        BeginInvoke(new Action(() =>
+                        BeginInvoke(() =>
                         {
                             customTicketModels.Clear();
                             customTicketModels.AddRange(tickets);
                             UpdateScreen();
                             onTicketsLoad?.Invoke();
-                        }));
+                        });
                     }
                 });
         }

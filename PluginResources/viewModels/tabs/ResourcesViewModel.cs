@@ -199,7 +199,7 @@ namespace PluginResources.viewModels.tabs
                     newEntry.IsBusy = false;
                 } else
                 {
-                    BeginInvoke(new Action(() =>
+                    BeginInvoke(() =>
                     {
                         ResourceEntry addedEntry = attachedTicket.AddResource(res);
                         if (attachedTicket != ticket) return;
@@ -211,7 +211,7 @@ namespace PluginResources.viewModels.tabs
                         Resources.Remove(newEntry);
                         TicketComment generatedComment = GenerateComment(res.name, res.user, true);
                         Parent.AddComment(generatedComment);
-                    }));
+                    });
                 }
             };
             newEntry.IsBusy = true;
@@ -267,7 +267,7 @@ namespace PluginResources.viewModels.tabs
                         Utility.ShowError("Failed to detach a resource '" + resEntry.Name + "'", "Resource Detachment Failed", ex);
                     } else
                     {
-                        BeginInvoke(new Action(() =>
+                        BeginInvoke(() =>
                         {
                             // The row to remove is found by the id the server returns.
                             ResourceEntry removedEntry = ticket.RemoveResourceById(res._id);
@@ -275,7 +275,7 @@ namespace PluginResources.viewModels.tabs
                             Resources.Remove(removedEntry);
                             TicketComment generatedComment = GenerateComment(res.name, res.user, false);
                             Parent.AddComment(generatedComment);
-                        }));
+                        });
                     }
                 });
             }

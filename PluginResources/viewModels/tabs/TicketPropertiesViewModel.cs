@@ -284,14 +284,14 @@ namespace PluginResources.viewModels.tabs
                         var imageBytes = Utility.StreamToBytes(stream);
                         // The callback may run off the UI thread, so the bound state is changed
                         // through BeginInvoke.
-                        BeginInvoke(new Action(() =>
+                        BeginInvoke(() =>
                         {
                             // The server reference is replaced with the Base64 form of the
                             // downloaded bytes.
                             ticket.Viewpoint.screenshot = Convert.ToBase64String(imageBytes);
                             ticket.ScreenshotBytes = imageBytes;
                             OnPropertyChanged("Screenshot");
-                        }));
+                        });
                     }
                 });
             }
