@@ -53,7 +53,7 @@ namespace _alsaTorPlugin.Exporter
               navisInteractionManager,
               HostSoftware.Navisworks,
               NavisVersion,
-              "5.10.2"
+              Constants.NAVIS_PLUGIN_VERSION
               );
         }
     }

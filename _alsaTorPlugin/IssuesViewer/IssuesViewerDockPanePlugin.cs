@@ -17,7 +17,7 @@ namespace _alsaTorPlugin.IssuesViewer
             // manager, host type and Navisworks version that the view model is given.
             pluginViewModelBase =
                 new PluginResources.viewModels.IssueViewerApplicationViewModel(
-                    navisInteractionManager, repoInterface.RepoController.HostSoftware.Navisworks, NavisVersion, "5.10.2");
+                    navisInteractionManager, repoInterface.RepoController.HostSoftware.Navisworks, NavisVersion, Constants.NAVIS_PLUGIN_VERSION);
         }
     }
 }
