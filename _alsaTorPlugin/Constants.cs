@@ -37,10 +37,6 @@ namespace _alsaTorPlugin
 
         public static class Exporter
         {
-            /// <summary>
-            /// The Exporter add-in and dock pane classes are not among these files; only the ids
-            /// are defined here.
-            /// </summary>
             public const string AddInPluginId = "_alsaTorPlugin.ExporterAddInPlugin";
             public const string ButtonId = "_alsaTorPlugin" + "Exporter" + "ButtonId";
             public const string DockPanePluginId = "_alsaTorPlugin.ExporterDockPanelPlugin";
