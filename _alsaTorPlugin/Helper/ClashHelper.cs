@@ -203,29 +203,29 @@ namespace _alsaTorPlugin.Helper
             // IFC guid > entity handle > Revit element Id > element ID value > Navisworks internal Id
             if (modelItem != null)
             {
-                var revitId = GetParam("Element", "IfcGUID");
-                if (revitId != null)
+                var elementId = GetParam("Element", "IfcGUID");
+                if (elementId != null)
                 {
-                    return new Tuple<string, ElementIdType>(revitId, ElementIdType.IFC);
+                    return new Tuple<string, ElementIdType>(elementId, ElementIdType.IFC);
                 }
 
-                revitId = GetParam("Entity Handle", "Value");
+                elementId = GetParam("Entity Handle", "Value");
                 
-                if (revitId != null)
+                if (elementId != null)
                 {
-                    return new Tuple<string, ElementIdType>(revitId, ElementIdType.DWG);
+                    return new Tuple<string, ElementIdType>(elementId, ElementIdType.DWG);
                 }
 
-                revitId = GetParam("Element", "Id");
-                if (revitId != null)
+                elementId = GetParam("Element", "Id");
+                if (elementId != null)
                 {
-                    return new Tuple<string, ElementIdType>(revitId, ElementIdType.Revit);
+                    return new Tuple<string, ElementIdType>(elementId, ElementIdType.Revit);
                 }
 
-                revitId = GetParam("Element ID", "Value");
-                if (revitId != null)
+                elementId = GetParam("Element ID", "Value");
+                if (elementId != null)
                 {
-                    return new Tuple<string, ElementIdType>(revitId, ElementIdType.DGN);
+                    return new Tuple<string, ElementIdType>(elementId, ElementIdType.DGN);
                 }
             }
 

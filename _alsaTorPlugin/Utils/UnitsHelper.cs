@@ -11,34 +11,34 @@ namespace _alsaTorPlugin.Utils
         /// </summary>
         public static double GetRepoToNavisScalingFactor(Units target, repoInterface.Units current)
         {
-            Units sourceScaleFactor = target;
+            Units sourceUnits = target;
             double conversionFactor = 1;
 
             switch (current)
             {
                 case repoInterface.Units.METRE:
-                    sourceScaleFactor = Units.Meters;
+                    sourceUnits = Units.Meters;
                     break;
                 case repoInterface.Units.MILLIMETRE:
-                    sourceScaleFactor = Units.Millimeters;
+                    sourceUnits = Units.Millimeters;
                     break;
                 case repoInterface.Units.CENTIMETRE:
-                    sourceScaleFactor = Units.Centimeters;
+                    sourceUnits = Units.Centimeters;
                     break;
                 case repoInterface.Units.FEET:
-                    sourceScaleFactor = Units.Feet;
+                    sourceUnits = Units.Feet;
                     break;
                 // Navisworks has no decimetre unit here, so decimetres are taken as centimetres
                 // times 10; e.g. to metres: 0.01 * 10 = 0.1.
                 case repoInterface.Units.DECIMETRE:
-                    sourceScaleFactor = Units.Centimeters;
+                    sourceUnits = Units.Centimeters;
                     conversionFactor = 10;
                     break;
                 default:
                     break;
             }
 
-            return UnitConversion.ScaleFactor(sourceScaleFactor, target) * conversionFactor;
+            return UnitConversion.ScaleFactor(sourceUnits, target) * conversionFactor;
         }
 
         /// <summary>

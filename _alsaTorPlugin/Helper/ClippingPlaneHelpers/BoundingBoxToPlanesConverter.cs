@@ -16,10 +16,10 @@ namespace _alsaTorPlugin.Helper.ClippingPlaneHelpers
             // Corners are moved so the box centre is at the origin, rotated there, then moved
             // back, so rotation does not shift the box.
             var negateTranslation = new Autodesk.Navisworks.Api.Vector3D(-boxCenter.X, -boxCenter.Y, -boxCenter.Z);
-            var translateToOrigin = negateTranslation.Negate();
+            var translateBack = negateTranslation.Negate();
 
-            var max = box.Max.Add(negateTranslation).ApplyTransform(transformWithoutTranslation).Add(translateToOrigin);
-            var min = box.Min.Add(negateTranslation).ApplyTransform(transformWithoutTranslation).Add(translateToOrigin);
+            var max = box.Max.Add(negateTranslation).ApplyTransform(transformWithoutTranslation).Add(translateBack);
+            var min = box.Min.Add(negateTranslation).ApplyTransform(transformWithoutTranslation).Add(translateBack);
             var basisVectors = CollectBasisVectors();
             var boundingBoxClippingPlanes = new ClipPlane[basisVectors.Length];
             for (int i = 0; i < boundingBoxClippingPlanes.Length; i++)

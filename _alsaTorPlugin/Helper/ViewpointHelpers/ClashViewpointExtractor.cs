@@ -21,14 +21,14 @@ namespace _alsaTorPlugin.Helper.ViewpointHelpers
         public static View GetViewpoint(Document activeDocument, Units units, ClashResult clash)
         {
             Document doc = Autodesk.Navisworks.Api.Application.ActiveDocument;
-            var m_Currentissue = LcClCurrentIssue.GetInstance(
+            var currentIssue = LcClCurrentIssue.GetInstance(
                     (LcOpState)Autodesk.Navisworks.Api.Application.MainDocument.State);
 
             // Current issue should be set to the one from the selected item
-            m_Currentissue.SetCurrentIssueFromSavedItem(clash, 0, false);
+            currentIssue.SetCurrentIssueFromSavedItem(clash, 0, false);
             // Focusing the issue after setting it is what moves the camera to the clash's stored
             // view before it is copied.
-            m_Currentissue.OnGotFocus();
+            currentIssue.OnGotFocus();
             activeDocument.ActiveView.RequestDelayedRedraw(ViewRedrawRequests.All);
             var viewpointCreator = new ViewpointCreator(activeDocument, units, null);
             var view = viewpointCreator.GetViewpoint().ToView();
