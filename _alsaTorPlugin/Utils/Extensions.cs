@@ -142,7 +142,7 @@ namespace _alsaTorPlugin.Utils
             // Clash centre is scaled first, then moved to OpenGL axes, the reverse of the order in
             // ToPoint3D.
             var scaleFactor = UnitsHelper.GetNavisToRepoToScalingFactor(navisUnits, units);
-            var clash = new Clash()
+            return new Clash()
             {
                 Guid = clashResult.Guid,
                 Name = clashResult.DisplayName,
@@ -158,8 +158,6 @@ namespace _alsaTorPlugin.Utils
                 Item2Id = item2Id.Item1,
                 Item2IdType = item2Id.Item2
             };
-
-            return clash;
         }
     }
 }

@@ -20,7 +20,6 @@ namespace _alsaTorPlugin.Helper.ViewpointHelpers
         /// </summary>
         public static View GetViewpoint(Document activeDocument, Units units, ClashResult clash)
         {
-            Document doc = Autodesk.Navisworks.Api.Application.ActiveDocument;
             var currentIssue = LcClCurrentIssue.GetInstance(
                     (LcOpState)Autodesk.Navisworks.Api.Application.MainDocument.State);
 
