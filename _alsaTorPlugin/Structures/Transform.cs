@@ -72,7 +72,7 @@ namespace _alsaTorPlugin.Structures
             for (int i = 0; i < 3; i++)
             {
                 double value = 0;
-                for (int j = 0; j < 4; j++)
+                for (int j = 0; j < oneDimensionalSize; j++)
                 {
                     value += this[j, i] * vector[j];
                 }
