@@ -65,7 +65,7 @@ namespace _alsaTorPlugin.Helper
 
         private ExportResults Export(Document exportedDocument, ExportOptions options, Action<float> progress, Action<string> message)
         {
-            var scale = UnitsHelper.GetNavisToRepoToScalingFactor(exportedDocument.Units, options.Units);
+            var scale = UnitsHelper.GetNavisToRepoScalingFactor(exportedDocument.Units, options.Units);
             var items = exportedDocument.Models.RootItemDescendantsAndSelf.Where(i => i.HasGeometry).ToList();
             var results = new ExportResults { TotalEntities = items.Count };
 

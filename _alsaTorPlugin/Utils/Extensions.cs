@@ -129,7 +129,7 @@ namespace _alsaTorPlugin.Utils
                     {
                         clipDirection = -1,
                         normal = cp.Normal.ToPoint().ToOpenGLCoords().To3DRepoPoint(),
-                        distance = -cp.Distance * UnitsHelper.GetNavisToRepoToScalingFactor(navisUnits, units),
+                        distance = -cp.Distance * UnitsHelper.GetNavisToRepoScalingFactor(navisUnits, units),
                     }
                     )
                 .ToList();
@@ -141,7 +141,7 @@ namespace _alsaTorPlugin.Utils
             var item2Id = ClashHelper.GetModelItemId(clashResult.CompositeItem2);
             // Clash centre is scaled first, then moved to OpenGL axes, the reverse of the order in
             // ToPoint3D.
-            var scaleFactor = UnitsHelper.GetNavisToRepoToScalingFactor(navisUnits, units);
+            var scaleFactor = UnitsHelper.GetNavisToRepoScalingFactor(navisUnits, units);
             return new Clash()
             {
                 Guid = clashResult.Guid,

@@ -45,7 +45,7 @@ namespace _alsaTorPlugin.Utils
         /// Reciprocal of the repo-to-Navisworks factor; e.g. metres to millimetres gives 1 / 0.001
         /// = 1000.
         /// </summary>
-        public static double GetNavisToRepoToScalingFactor(Units current, repoInterface.Units target)
+        public static double GetNavisToRepoScalingFactor(Units current, repoInterface.Units target)
         {
             return 1 / GetRepoToNavisScalingFactor(current, target);
         }

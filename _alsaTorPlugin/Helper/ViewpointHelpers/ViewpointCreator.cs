@@ -53,7 +53,7 @@ namespace _alsaTorPlugin.Helper.ViewpointHelpers
             var isPerspective = viewpoint.Projection == ViewpointProjection.Perspective;
             // Only the position and the orthographic height are scaled; direction vectors are
             // unit-free and keep their length.
-            var scaleFactor = UnitsHelper.GetNavisToRepoToScalingFactor(projectUnits, units);
+            var scaleFactor = UnitsHelper.GetNavisToRepoScalingFactor(projectUnits, units);
 
             // Every vector passes through the same OpenGL axis conversion so position, up, right
             // and direction stay in one consistent frame.
